@@ -1,0 +1,40 @@
+namespace MetroSidebar.Classes
+{
+    public class OnlineTargets
+    {
+        public static string TileSearch
+        {
+            get{ return "http://store28.appvendor.example/tiles/search"; }
+        }
+
+        public static string TileOverview
+        {
+            get { return "http://store28.appvendor.example/tiles/overview"; }
+        }
+
+        public static string TileScore
+        {
+            get { return "http://store28.appvendor.example/tiles/score"; }
+        }
+
+        public static string TileInstall
+        {
+            get { return "http://store28.appvendor.example/tiles/install"; }
+        }
+
+        public static string CdnPackage
+        {
+            get { return "http://cdn.store.appvendor.example/pkg/"; }
+        }
+
+        public static string CdnPreview
+        {
+            get { return "http://cdn.store.appvendor.example/previews/"; }
+        }
+
+        public static string SystemUpdate
+        {
+            get { return "http://update.appvendor.example/check/"; }
+        }
+    }
+}
