@@ -9,7 +9,6 @@ using System.Diagnostics;
 using MetroSidebar.Classes;
 using MetroSidebar.Controls;
 using MetroSidebar.WindowView;
-using System.Data.SqlClient;
 using CSharpAnalytics;
 
 
@@ -295,7 +294,7 @@ namespace MetroSidebar
         protected override void OnExit(ExitEventArgs e)
         {
             // Setting the edge to ABE_NONE gives back the screen edge the sidebar reserved.
-            MetroSidebarLib.Win32.AppBar.AppBarFunctions.SetAppBar(_mainWindow, MetroSidebarLib.Win32.AppBar.ABEdge.ABE_NONE);
+            MetroSidebarLib.Win32.AppBar.AppBarFunctions.SetAppBar(_mainWindow, MetroSidebarLib.Win32.AppBar.ABEdge.None);
 
         }
 

@@ -13,7 +13,6 @@ using System.Windows.Media.Animation;
 using MetroSidebar.Classes;
 using System.Windows.Threading;
 using MetroSidebar.Controls;
-using MetroSidebar.Controls.Calculator;
 using MetroSidebar;
 using System.Windows.Input;
 

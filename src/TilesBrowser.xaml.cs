@@ -9,7 +9,7 @@ using System.Windows.Shapes;
 using System.IO;
 using MetroSidebar.Store;
 using CSharpAnalytics;
-using CSharpAnalytics.AutoMeasurement;
+using static CSharpAnalytics.AutoMeasurement;
 
 namespace MetroSidebar
 {

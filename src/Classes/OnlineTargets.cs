@@ -36,5 +36,13 @@ namespace MetroSidebar.Classes
         {
             get { return "http://update.appvendor.example/check/"; }
         }
+
+        /// <summary>
+        /// The store's search with an empty key, page 0.
+        /// </summary>
+        public static string SearchFuelCheck
+        {
+            get { return TileSearch + "?key=&p=0&t=0"; }
+        }
     }
 }

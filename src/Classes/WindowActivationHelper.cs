@@ -54,7 +54,7 @@ namespace MetroSidebar.Classes
                 _isHiding = true;
                 TilesLoader.CurrentTileContainer().Freeze();
                 App._shadowW.HideShadow();
-                ((Storyboard)App._mainWindow.Resources["HideAnimation"]).Begin();
+                ((Storyboard)App._mainWindow.Resources["HideWindowAnim"]).Begin();
             }
         }
 

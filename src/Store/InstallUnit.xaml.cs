@@ -18,7 +18,7 @@ using MetroSidebar.Store.Classes;
 using System.IO.Compression;
 using System.Media;
 
-using CSharpAnalytics.AutoMeasurement;
+using static CSharpAnalytics.AutoMeasurement;
 using MetroSidebar.Classes;
 using MetroSidebarData;
 
