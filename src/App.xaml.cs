@@ -245,15 +245,18 @@ namespace MetroSidebar
                     // catch then skips the overview.
                     System.Convert.ToInt64(uid);
 
-                    if (GetTilesBrowser() == null)
+                    // A window just shown is not loaded yet, so GetTilesBrowser would not find it.
+                    TilesBrowser tilesBrowser = GetTilesBrowser();
+                    if (tilesBrowser == null)
                     {
-                        new TilesBrowser("").Show();
+                        tilesBrowser = new TilesBrowser("");
+                        tilesBrowser.Show();
                     }
                     else
                     {
-                        GetTilesBrowser().Activate();
+                        tilesBrowser.Activate();
                     }
-                    GetTilesBrowser().GoToOverView(uid);
+                    tilesBrowser.GoToOverView(uid);
                 }
                 catch
                 {}

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using MetroSidebarLib;
 using MetroSidebarLib.TileManager;
 using Xunit;
@@ -103,54 +99,18 @@ namespace MetroSidebar.Tests
             Version current = UpdateManager.CurrentVesion;
             Version newer = new Version(current.Major, current.Minor + 1, 0, 0);
 
-            using (UpdateServer server = new UpdateServer("<update version=\"" + newer + "\" dynamic=\"true\"><info>Faster</info><info>Store search</info></update>"))
+            using (LocalServer server = new LocalServer(r => "<update version=\"" + newer + "\" dynamic=\"true\"><info>Faster</info><info>Store search</info></update>"))
             {
                 Assert.True(UpdateManager.CheckForUpdates(server.Url));
                 Assert.Equal(newer, UpdateManager._updateData.Version);
                 Assert.Equal(new[] { "Faster", "Store search" }, UpdateManager._updateData.Info);
                 Assert.True(UpdateManager._updateData.Dynamic);
             }
-            using (UpdateServer server = new UpdateServer("<update version=\"" + current + "\"/>"))
+            using (LocalServer server = new LocalServer(r => "<update version=\"" + current + "\"/>"))
             {
                 Assert.False(UpdateManager.CheckForUpdates(server.Url));
             }
-            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
-            closed.Start();
-            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
-            closed.Stop();
-            Assert.False(UpdateManager.CheckForUpdates("http://127.0.0.1:" + port + "/check/"));
-        }
-
-        /// <summary>
-        /// Answers one request on localhost with the given document.
-        /// </summary>
-        private sealed class UpdateServer : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly string Url;
-
-            public UpdateServer(string document)
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/check/";
-                probe.Stop();
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                Task.Run(async () =>
-                {
-                    HttpListenerContext context = await _listener.GetContextAsync();
-                    byte[] body = Encoding.UTF8.GetBytes(document);
-                    context.Response.ContentType = "text/xml";
-                    await context.Response.OutputStream.WriteAsync(body);
-                    context.Response.Close();
-                });
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
+            Assert.False(UpdateManager.CheckForUpdates("http://127.0.0.1:" + LocalServer.FreePort() + "/check/"));
         }
     }
 }
