@@ -7,14 +7,15 @@ using System.Threading.Tasks;
 namespace MetroSidebar.Tests
 {
     /// <summary>
-    /// A localhost listener that answers every request with the given document.
+    /// A localhost listener that answers every request with the given document, in UTF-8 or the
+    /// given encoding.
     /// </summary>
     internal sealed class LocalServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
         public readonly string Url;
 
-        public LocalServer(Func<HttpListenerRequest, string> answer)
+        public LocalServer(Func<HttpListenerRequest, string> answer, Encoding encoding = null)
         {
             Url = "http://127.0.0.1:" + FreePort() + "/";
             _listener.Prefixes.Add(Url);
@@ -24,7 +25,7 @@ namespace MetroSidebar.Tests
                 while (_listener.IsListening)
                 {
                     HttpListenerContext context = await _listener.GetContextAsync();
-                    byte[] body = Encoding.UTF8.GetBytes(answer(context.Request));
+                    byte[] body = (encoding ?? Encoding.UTF8).GetBytes(answer(context.Request));
                     await context.Response.OutputStream.WriteAsync(body);
                     context.Response.Close();
                 }

@@ -1,4 +1,6 @@
+using System.Text;
 using MetroSidebar.Classes;
+using MetroSidebar.Store;
 using Xunit;
 
 namespace MetroSidebar.Tests
@@ -14,6 +16,20 @@ namespace MetroSidebar.Tests
                 Assert.False(AutoSearchFuel.Search(store.Url + "tiles/search"));
             }
             Assert.False(AutoSearchFuel.Search("http://127.0.0.1:" + LocalServer.FreePort() + "/tiles/search?key=&p=0&t=0"));
+        }
+
+        [Fact]
+        public void StoreRepliesAreReadInTheirDeclaredEncodingAndEchoTheUrl()
+        {
+            string document = "<?xml version=\"1.0\" encoding=\"iso-8859-1\"?>\n<tiles><tile name=\"Café\"/></tiles>";
+            using (LocalServer store = new LocalServer(r => document, Encoding.Latin1))
+            {
+                string url = store.Url + "tiles/overview?id=1";
+
+                Assert.Equal(document + url, WebXmlHelper.GetXml(url, true));
+                Assert.Equal(document, WebXmlHelper.GetXml(url, false));
+            }
+            Assert.Equal("", WebXmlHelper.GetXml("http://127.0.0.1:" + LocalServer.FreePort() + "/tiles/overview?id=1", true));
         }
     }
 }
