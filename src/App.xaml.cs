@@ -296,7 +296,7 @@ namespace MetroSidebar
 
         protected override void OnExit(ExitEventArgs e)
         {
-            // Setting the edge to ABE_NONE gives back the screen edge the sidebar reserved.
+            // Setting the edge to None gives back the screen edge the sidebar reserved.
             MetroSidebarLib.Win32.AppBar.AppBarFunctions.SetAppBar(_mainWindow, MetroSidebarLib.Win32.AppBar.ABEdge.None);
 
         }
@@ -304,8 +304,8 @@ namespace MetroSidebar
         protected override void OnStartup(StartupEventArgs e)
         {
 
-            // Main creates the App itself, so App.xaml is loaded here to apply its resources and
-            // StartupUri before the argument is read.
+            // Main creates the App itself, so App.xaml is loaded here to apply its resources before
+            // the argument is read; ReadArgument shows the windows.
             Application.LoadComponent(this, new Uri("/MetroSidebar;component/app.xaml", UriKind.Relative));
 
             ReadArgument();

@@ -75,8 +75,8 @@ namespace MetroSidebar.Controls
 
         /// <summary>
         /// Accepts "ol", "or", "cl", "cle" and "cr"; any other code does nothing. Freeze runs
-        /// before each storyboard because the storyboards animate the snapshot image, not the live
-        /// panel.
+        /// before each storyboard because the page skews and scales showing its snapshot image, not
+        /// the live panel.
         /// </summary>
         public void Animate(string open)
         {
