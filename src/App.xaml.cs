@@ -262,9 +262,10 @@ namespace MetroSidebar
                 {}
             }
 
-            // If another window is already registered, the main window is brought forward and
-            // nothing new is created.
-            if (Current.Windows.Count > 1)
+            // If the main window is already registered, it is brought forward and nothing new is
+            // created. The windows made before the App (the static ones) are not registered, and a
+            // Tiles Browser opened above may be the only one.
+            if (Current.Windows.Cast<Window>().Contains(_mainWindow))
             {
                 foreach (Window win in Application.Current.Windows)
                 {
