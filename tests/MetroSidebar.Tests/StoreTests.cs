@@ -1,12 +1,22 @@
+using System;
+using System.IO;
 using System.Text;
 using MetroSidebar.Classes;
 using MetroSidebar.Store;
+using MetroSidebar.Store.Classes;
+using MetroSidebarLib;
 using Xunit;
 
 namespace MetroSidebar.Tests
 {
+    [Collection("AppData")]
     public class StoreTests
     {
+        public StoreTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory().FullName);
+        }
+
         [Fact]
         public void AutoSearchTellsWhetherTheStoreAnswersWithTiles()
         {
@@ -30,6 +40,19 @@ namespace MetroSidebar.Tests
                 Assert.Equal(document, WebXmlHelper.GetXml(url, false));
             }
             Assert.Equal("", WebXmlHelper.GetXml("http://127.0.0.1:" + LocalServer.FreePort() + "/tiles/overview?id=1", true));
+        }
+
+        [Fact]
+        public void ExpiredPreviewCacheIsEmptiedAndRestarted()
+        {
+            string preview = GeneralHelper.AppData_SharedFolder + "clock.png";
+            File.WriteAllText(preview, "old");
+            Assert.True(CacheHelper.IsCacheExpired);
+
+            CacheHelper.EmptyCache();
+
+            Assert.False(File.Exists(preview));
+            Assert.False(CacheHelper.IsCacheExpired);
         }
     }
 }
