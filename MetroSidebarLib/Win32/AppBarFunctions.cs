@@ -21,19 +21,13 @@ namespace MetroSidebarLib.Win32.AppBar
     public static class AppBarFunctions
     {
         [StructLayout(LayoutKind.Sequential)]
-        private struct RECT
-        {
-            public int left, top, right, bottom;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
         private struct APPBARDATA
         {
             public int cbSize;
             public IntPtr hWnd;
             public int uCallbackMessage;
             public int uEdge;
-            public RECT rc;
+            public User32.RECT rc;
             public IntPtr lParam;
         }
 
@@ -82,21 +76,21 @@ namespace MetroSidebarLib.Win32.AppBar
             System.Drawing.Rectangle screen = System.Windows.Forms.Screen.FromHandle(hwnd).Bounds;
 
             data.uEdge = (int)edge;
-            data.rc = new RECT { left = screen.Left, top = screen.Top, right = screen.Right, bottom = screen.Bottom };
+            data.rc = new User32.RECT { Left = screen.Left, Top = screen.Top, Right = screen.Right, Bottom = screen.Bottom };
             SHAppBarMessage(ABM_QUERYPOS, ref data);
             switch (edge)
             {
                 case ABEdge.Left:
-                    data.rc.right = data.rc.left + width;
+                    data.rc.Right = data.rc.Left + width;
                     break;
                 case ABEdge.Right:
-                    data.rc.left = data.rc.right - width;
+                    data.rc.Left = data.rc.Right - width;
                     break;
                 case ABEdge.Top:
-                    data.rc.bottom = data.rc.top + height;
+                    data.rc.Bottom = data.rc.Top + height;
                     break;
                 case ABEdge.Bottom:
-                    data.rc.top = data.rc.bottom - height;
+                    data.rc.Top = data.rc.Bottom - height;
                     break;
             }
             SHAppBarMessage(ABM_SETPOS, ref data);
