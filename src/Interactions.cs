@@ -75,7 +75,7 @@ namespace MetroSidebar
             double dpiX = 96.0 * source.CompositionTarget.TransformToDevice.M11;
             double dpiY = 96.0 * source.CompositionTarget.TransformToDevice.M22;
             screens = System.Windows.Forms.Screen.AllScreens;
-            if (!SettingsManager.IsDocked)
+            if (!_isDocked)
             {
                 // Undocked, the window's left edge sits 280 units in from the right of the working
                 // area; docked, only 16 units stay on screen.

@@ -189,11 +189,11 @@ namespace MetroSidebar
                 new Thread(new ThreadStart(delegate
                 {
                     // Restoring the last selected page waits 3 s, then runs on the UI thread
-                    // through the dispatcher.
+                    // through the dispatcher; a saved page that was dropped as empty is not restored.
                     Thread.Sleep(3000);
                     App._mainWindow.Dispatcher.Invoke(new Action(delegate
                     {
-                        if (SettingsManager.SelectedRoom != 0)
+                        if (SettingsManager.SelectedRoom != 0 && SettingsManager.SelectedRoom < App._mainWindow.Containers_stkpnl.Children.Count)
                             MoveToContainer(SettingsManager.SelectedRoom);
                     }));
                 })).Start();

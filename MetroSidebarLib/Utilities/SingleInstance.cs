@@ -48,6 +48,8 @@ namespace MetroSidebarLib.Utilities.Microsoft.Shell
         {
             try
             {
+                // This launch holds the foreground, so the running instance may take it (ASFW_ANY).
+                WinAPI.AllowSetForegroundWindow(-1);
                 using (NamedPipeClientStream pipe = new NamedPipeClientStream(".", name, PipeDirection.Out))
                 {
                     pipe.Connect(3000);

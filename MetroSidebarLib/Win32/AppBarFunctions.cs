@@ -73,7 +73,8 @@ namespace MetroSidebarLib.Win32.AppBar
             System.Windows.Media.Matrix toDevice = PresentationSource.FromVisual(window).CompositionTarget.TransformToDevice;
             int width = (int)((window.ActualWidth - OutsideWorkArea) * toDevice.M11);
             int height = (int)(window.ActualHeight * toDevice.M22);
-            System.Drawing.Rectangle screen = System.Windows.Forms.Screen.FromHandle(hwnd).Bounds;
+            // The monitor the sidebar is placed on; at start the window is still parked off-screen.
+            System.Drawing.Rectangle screen = System.Windows.Forms.Screen.AllScreens[SettingsManager.Monitor].Bounds;
 
             data.uEdge = (int)edge;
             data.rc = new User32.RECT { Left = screen.Left, Top = screen.Top, Right = screen.Right, Bottom = screen.Bottom };

@@ -90,12 +90,14 @@ namespace MetroSidebar.Controls
         }
 
         /// <summary>
-        /// The end of the main window's hide animation exits.
+        /// The end of the main window's hide animation exits, past App.OnExit, so a docked edge
+        /// is given back here.
         /// </summary>
         private void Exit_btn_Click(object sender, RoutedEventArgs e)
         {
             Hide();
             App._isShutDown = true;
+            Interactions.UnDockMainWindow();
             WindowActivationHelper.HideWindow();
         }
     }

@@ -224,14 +224,13 @@ namespace MetroSidebar.Controls
         }
         
         /// <summary>
-        /// Only the current page controls the scroll button. The extra 40 matches the height of the
-        /// top hover strip.
+        /// Only the current page controls the scroll button; it shows while the page can scroll.
         /// </summary>
         public void CheckScrollButtonAbility()
         {
             if (TilesLoader.currentIndex == App._mainWindow.Containers_stkpnl.Children.IndexOf(this))
             {
-                if (Tile_stkpnl.ActualHeight + 40 > MainScrollViewer_scrllvwr.ActualHeight - Fliper_img.ActualHeight)
+                if (MainScrollViewer_scrllvwr.ScrollableHeight > 0)
                 {
                     App._mainWindow.navigator_ctrl.ShowScrollButton();
                 }
@@ -250,7 +249,7 @@ namespace MetroSidebar.Controls
 
                 // At the bottom of the content, the button points up (-1); at the top, it points
                 // down (1).
-                if (App._mainWindow.ActualHeight + offset >= Tile_stkpnl.ActualHeight + 40 + Fliper_img.ActualHeight)
+                if (offset >= MainScrollViewer_scrllvwr.ScrollableHeight)
                 {
                     this.direction = -1;
                     App._mainWindow.navigator_ctrl.RotateButton(this.direction);
