@@ -32,7 +32,7 @@ namespace MetroSidebar {
 			// the UI, and any failure is swallowed.
 			new Thread((ThreadStart)(() => {
 				try {
-					Process.Start("mailto:contact@widgetpanel.example");
+					Process.Start(new ProcessStartInfo("mailto:contact@widgetpanel.example") { UseShellExecute = true });
 				} catch { }
 			})) { IsBackground = true }.Start();
 		}
@@ -41,7 +41,7 @@ namespace MetroSidebar {
 		public void VisitFacebook() {
 			new Thread((ThreadStart)(() => {
 				try {
-					Process.Start("http://www.facebook.com/widgetpanel");
+					Process.Start(new ProcessStartInfo("http://www.facebook.com/widgetpanel") { UseShellExecute = true });
 				} catch { }
 			})) { IsBackground = true }.Start();
 		}
@@ -50,7 +50,7 @@ namespace MetroSidebar {
 		public void VisitWebsite() {
 			new Thread((ThreadStart)(() => {
 				try {
-					Process.Start("http://widgetpanel.example");
+					Process.Start(new ProcessStartInfo("http://widgetpanel.example") { UseShellExecute = true });
 				} catch { }
 			})) { IsBackground = true }.Start();
 		}
@@ -59,7 +59,7 @@ namespace MetroSidebar {
 		public void VisitPaypal() {
 			new Thread((ThreadStart)(() => {
 				try {
-					Process.Start("https://www.paypal.com/cgi-bin/webscr?cmd=_donations&business=contact%40widgetpanel%2eexample&item_name=Metro%20Sidebar&no_shipping=0&tax=0&currency_code=USD&lc=US&bn=PP%2dDonationsBF&charset=UTF%2d8");
+					Process.Start(new ProcessStartInfo("https://www.paypal.com/cgi-bin/webscr?cmd=_donations&business=contact%40widgetpanel%2eexample&item_name=Metro%20Sidebar&no_shipping=0&tax=0&currency_code=USD&lc=US&bn=PP%2dDonationsBF&charset=UTF%2d8") { UseShellExecute = true });
 				} catch { }
 			})) { IsBackground = true }.Start();
 		}

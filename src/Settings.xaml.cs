@@ -63,5 +63,11 @@ namespace MetroSidebar
 
             Close();
         }
+
+        // IsCancel alone closes only a dialog, and Settings is shown with Show.
+        private void Cancel_btn_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
     }
 }

@@ -384,6 +384,9 @@ namespace MetroSidebar.Store
                     _currentUrl = OnlineTargets.TileOverview + "?id=" + _onlineTile.Id;
                     XDocument xmlResultDoc = new XDocument();
                     var webresult = WebXmlHelper.GetXml(_currentUrl, true);
+                    // WebXmlHelper answers "" on any failure: that goes to the catch below.
+                    if (string.IsNullOrEmpty(webresult))
+                        throw new System.Net.WebException("No reply from " + _currentUrl);
                     // The reply counts only if it contains the request URL, which is stripped
                     // before parsing. Otherwise the thread ends without touching the view.
                     if (!webresult.ToString().Contains(_currentUrl))

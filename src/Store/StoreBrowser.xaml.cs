@@ -92,6 +92,9 @@ namespace MetroSidebar.Store
                     _currentUrl = (OnlineTargets.TileSearch + "?key=" + key + "&p=" + page + "&t=" + pageType);
                     XDocument doc = new XDocument();
                     var rawDoc =WebXmlHelper.GetXml(_currentUrl, true);
+                    // WebXmlHelper answers "" on any failure: that goes to the catch below.
+                    if (string.IsNullOrEmpty(rawDoc))
+                        throw new System.Net.WebException("No reply from " + _currentUrl);
                     // The response is expected to echo the request URL; a reply without it is
                     // dropped with no UI update, which leaves _isSearching true and stops further
                     // scroll loading until another Search call.
