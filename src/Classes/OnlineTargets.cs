@@ -24,7 +24,7 @@ namespace MetroSidebar.Classes
 
         public static string CdnPackage
         {
-            get { return "http://cdn.store.appvendor.example/pkg/"; }
+            get { return "https://cdn.store.appvendor.example/pkg/"; }
         }
 
         public static string CdnPreview
@@ -34,7 +34,7 @@ namespace MetroSidebar.Classes
 
         public static string SystemUpdate
         {
-            get { return "http://update.appvendor.example/check/"; }
+            get { return "https://update.appvendor.example/check/"; }
         }
 
         /// <summary>

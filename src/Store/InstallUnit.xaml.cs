@@ -40,6 +40,7 @@ namespace MetroSidebar.Store
 
         byte[] downloadedData;
         Stream stream;
+        bool _isCanceled = false;
         
         public InstallUnit(OnlineTile onlineTile)
         {
@@ -106,8 +107,9 @@ namespace MetroSidebar.Store
                                       }
                         ));
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        SetErrorState(ex.Message);
                     }
                 })
             ) { IsBackground = true }.Start();
@@ -115,6 +117,7 @@ namespace MetroSidebar.Store
 
         void download()
         {
+            if (_isCanceled) return;
             Status_txtblck.Text = "Downloading...";
             Progress_rect.Width = 4;
  
@@ -205,12 +208,13 @@ namespace MetroSidebar.Store
                                 try
                                 {
                                     string file = GeneralHelper.AppData_TempFolder + _onlineTile.Id + ".mstile";
-                                    FileStream fileStream = new FileStream(file, FileMode.Create);
+                                    using FileStream fileStream = new FileStream(file, FileMode.Create);
                                     fileStream.Write(downloadedData, 0, downloadedData.Length);
                                     fileStream.Close();
 
                                     Dispatcher.Invoke(new Action(() =>
                                           {
+                                              if (_isCanceled) return;
                                               Progress_rect.Width = 177;
                                               InstallUpdate(file);
                                           }
@@ -273,8 +277,10 @@ namespace MetroSidebar.Store
                                     ZipFileSystem.ExtractToDirectory(archive, targerPath, true);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                SetErrorState(ex.Message);
+                                return;
                             }
                         }
 
@@ -385,6 +391,7 @@ namespace MetroSidebar.Store
 
         public void Cancel()
         {
+            _isCanceled = true;
             try
             {
                 stream.Close();

@@ -99,12 +99,12 @@ namespace MetroSidebar.Store
           }
           
         /// <summary>
-        /// Removes every backslash, then decodes five XML entities in this order. Example: "Tom\'s
-        /// &amp;amp; Co" becomes "Tom's &amp; Co".
+        /// Removes every backslash, then decodes five XML entities, the ampersand last so that an
+        /// escaped entity stays literal. Example: "Tom\'s &amp;amp; Co" becomes "Tom's &amp; Co".
         /// </summary>
         public static string RemoveSpecialCharacters(string str)
         {
-            return str.Replace("\\","").Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+            return str.Replace("\\","").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
         }
     }
 }

@@ -20,13 +20,6 @@ namespace MetroSidebar.Store
     /// </summary>
     public partial class OverviewCtrl : UserControl
     {
-        /// <summary>
-        /// Kept as fields so the catch in GetPreview can close or abort whatever the failed attempt
-        /// had opened.
-        /// </summary>
-        private HttpWebRequest imageRequest;
-        private WebResponse imageResponse;
-        private Stream responseStream;
         public OnlineTile _onlineTile;
         /// <summary>
         /// Must be set before Show, because Show, Hide, IsInstalled and GetInnfo all dereference
@@ -75,7 +68,7 @@ namespace MetroSidebar.Store
         /// </summary>
         public static string RemoveSpecialCharacters(string str)
         {
-            return str.Replace("\\", "").Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+            return str.Replace("\\", "").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
         }
 
         /// <summary>
@@ -170,7 +163,13 @@ namespace MetroSidebar.Store
                /// </summary>
                public bool GetPreview(string preview)
         {
-         bool result = false;        try
+         bool result = false;
+            // Each thumb's thread has its own request, so one download can't close another's;
+            // declared here so the catch can close or abort what a failed attempt had opened.
+            HttpWebRequest imageRequest = null;
+            WebResponse imageResponse = null;
+            Stream responseStream = null;
+            try
                 {
                     string uri = OnlineTargets.CdnPreview + preview;
                     string currentfile = GeneralHelper.AppData_SharedFolder + preview;
@@ -282,6 +281,11 @@ namespace MetroSidebar.Store
                             }
                         }
                     }
+                    // A rejected download is not kept, or its size would pass for a cached copy.
+                    if (!result)
+                    {
+                        File.Delete(currentfile);
+                    }
                     // Also closes the response in the equal-size branch, where nothing else closes
                     // it.
                     imageResponse.Close();
@@ -377,28 +381,32 @@ namespace MetroSidebar.Store
 
             //loading async start
 
+            // Fixed here, on the UI thread: _currentUrl names the newest load, and an older one's
+            // reply and steps are dropped, so its details can't reach the tile shown now.
+            string url = OnlineTargets.TileOverview + "?id=" + _onlineTile.Id;
+            _currentUrl = url;
             new System.Threading.Thread(() =>
             {
                 try
                 {
-                    _currentUrl = OnlineTargets.TileOverview + "?id=" + _onlineTile.Id;
                     XDocument xmlResultDoc = new XDocument();
-                    var webresult = WebXmlHelper.GetXml(_currentUrl, true);
+                    var webresult = WebXmlHelper.GetXml(url, true);
                     // WebXmlHelper answers "" on any failure: that goes to the catch below.
                     if (string.IsNullOrEmpty(webresult))
-                        throw new System.Net.WebException("No reply from " + _currentUrl);
-                    // The reply counts only if it contains the request URL, which is stripped
-                    // before parsing. Otherwise the thread ends without touching the view.
+                        throw new System.Net.WebException("No reply from " + url);
+                    // The reply counts only if it contains the newest request URL, which is
+                    // stripped before parsing. Otherwise the thread ends without touching the view.
                     if (!webresult.ToString().Contains(_currentUrl))
                     {
                         return;
                     }
-                    xmlResultDoc = XDocument.Parse(webresult.Replace(_currentUrl, ""));
+                    xmlResultDoc = XDocument.Parse(webresult.Replace(url, ""));
                     if (!xmlResultDoc.ToString().Contains("<tiles"))
                     {
 
                         this.Dispatcher.Invoke(new Action(() =>
                         {
+                            if (url != _currentUrl) return;
                             _storeBrowserParent.ConnectionProb_ctrl.Back_btn.Click += (param0, param1) =>
                             {
                                 _storeBrowserParent.ConnectionProb_ctrl.Hide();
@@ -406,7 +414,7 @@ namespace MetroSidebar.Store
                             _storeBrowserParent.ConnectionProb_ctrl.Show();
                             Hide();
                         }));
-
+                        return;
                     }
                     // Every listed attribute must exist, including preview2 to preview5. A missing
                     // one makes Value throw during enumeration, and control lands in the outer
@@ -434,6 +442,7 @@ namespace MetroSidebar.Store
 
                     this.Dispatcher.Invoke(new Action(() =>
                     {
+                        if (url != _currentUrl) return;
                         _onlineTile.Package_id = _infos.package_id;
                         // An empty package id hides the view, but the rest of this block still
                         // runs.
@@ -532,6 +541,7 @@ namespace MetroSidebar.Store
                     // Runs after the thumbs above exist, so the loop sees all of them.
                     this.Dispatcher.Invoke(new Action(() =>
                     {
+                        if (url != _currentUrl) return;
                             ((Storyboard)this.Resources["ShowAnim"]).Begin();
                         ProgressView_grd.Visibility = System.Windows.Visibility.Collapsed;
 
@@ -588,6 +598,7 @@ namespace MetroSidebar.Store
                     // one.
                     this.Dispatcher.Invoke(new Action(() =>
                        {
+                           if (url != _currentUrl) return;
                            _storeBrowserParent.ConnectionProb_ctrl.Show();
                            Hide();
                        }));
@@ -600,7 +611,7 @@ namespace MetroSidebar.Store
                     }
 
          /// <summary>
-         /// Overwritten in GetInnfo before it is read.
+         /// The newest GetInnfo's request, set before its thread starts.
          /// </summary>
          string _currentUrl = "jj";
          /// <summary>

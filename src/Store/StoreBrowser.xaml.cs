@@ -62,6 +62,7 @@ namespace MetroSidebar.Store
                 {
                     _searchKey = Search_txtbx.Text;
                     page = 0;
+                    oldWidth = 0;
                     Tiles_scrollviewer.ScrollToHome();
                     Search(_searchKey);
                 }
@@ -83,28 +84,28 @@ namespace MetroSidebar.Store
                 (Resources["HidePregressViewAnim"] as Storyboard).Begin();
                 TilesProgress_ctrl.Visibility = Visibility.Visible;
             }
+            // The request is fixed here, on the UI thread; _currentUrl names the newest one, and the
+            // reply and UI steps of an older search are dropped.
+            string url = (OnlineTargets.TileSearch + "?key=" + System.Net.WebUtility.UrlEncode(key) + "&p=" + page + "&t=" + pageType);
+            _currentUrl = url;
             new Thread(delegate()
             {
                 try
                 {
-                    // page, pageType and key are read here on the worker thread, so a filter or
-                    // search change made before this line runs is the one the request uses.
-                    _currentUrl = (OnlineTargets.TileSearch + "?key=" + key + "&p=" + page + "&t=" + pageType);
                     XDocument doc = new XDocument();
-                    var rawDoc =WebXmlHelper.GetXml(_currentUrl, true);
+                    var rawDoc =WebXmlHelper.GetXml(url, true);
                     // WebXmlHelper answers "" on any failure: that goes to the catch below.
                     if (string.IsNullOrEmpty(rawDoc))
-                        throw new System.Net.WebException("No reply from " + _currentUrl);
-                    // The response is expected to echo the request URL; a reply without it is
-                    // dropped with no UI update, which leaves _isSearching true and stops further
-                    // scroll loading until another Search call.
+                        throw new System.Net.WebException("No reply from " + url);
+                    // The reply echoes its request URL; one that is not the newest search's is
+                    // dropped, and the newer search ends the loading.
                     if (!rawDoc.ToString().Contains(_currentUrl))
                     {
                         return;
                     }
                     // The echoed URL is removed before parsing, so the remaining text must be
                     // well-formed XML or the parse throws into the catch below.
-                    doc = XDocument.Parse(rawDoc.Replace(_currentUrl, ""));
+                    doc = XDocument.Parse(rawDoc.Replace(url, ""));
                     if (doc.ToString().Contains("<end")&&page>0)
                     {
                         this.Dispatcher.Invoke((Action)delegate()
@@ -117,6 +118,7 @@ namespace MetroSidebar.Store
                     {
                         this.Dispatcher.Invoke((Action)delegate()
                         {
+                            if (url != _currentUrl) return;
                             ConnectionProb_ctrl.Show();
                         });
                     }
@@ -139,6 +141,7 @@ namespace MetroSidebar.Store
                     {
                         TilesContainer_wrppnl.Dispatcher.Invoke((Action)delegate()
                         {
+                            if (url != _currentUrl) return;
                             TilesContainer_wrppnl.Children.Clear();
                         });
                     }
@@ -148,7 +151,7 @@ namespace MetroSidebar.Store
                         // one Invoke per tile keeps the worker thread doing the parsing.
                         this.Dispatcher.Invoke((Action)delegate()
                         {
-
+                            if (url != _currentUrl) return;
                             // _blue is captured by the click handler below, so each tile opens its
                             // own details.
                             var _blue = new OnlineTile()
@@ -173,6 +176,7 @@ namespace MetroSidebar.Store
                     // twice.
                     this.Dispatcher.Invoke((Action)delegate()
                     {
+                        if (url != _currentUrl) return;
                         if (TilesContainer_wrppnl.Children.Count == 0)
                         {
                             NoResult_txtblck.Visibility = Visibility.Visible;
@@ -197,10 +201,15 @@ namespace MetroSidebar.Store
                 {
                     this.Dispatcher.Invoke((Action)delegate()
                     {
+                        if (url != _currentUrl) return;
                         (Resources["ShowPregressViewAnim"] as Storyboard).Stop();
                         (Resources["HidePregressViewAnim"] as Storyboard).Begin();
-                        // Failures while loading a later page are silent; only a failed first page
-                        // shows the retry screen.
+                        LoadingProgress_ctrl.Visibility = Visibility.Hidden;
+                        TilesProgress_ctrl.Visibility = Visibility.Hidden;
+                        _isSearching = false;
+                        // Failures while loading a later page are silent, and the page loads again
+                        // on the next scroll to the end; only a failed first page shows the retry
+                        // screen.
                         if (page == 0)
                         {
                             // The retry handler is attached once, guarded by the key, so repeated
@@ -217,6 +226,11 @@ namespace MetroSidebar.Store
                                 };
                             }
                             ConnectionProb_ctrl.Show();
+                        }
+                        else
+                        {
+                            page--;
+                            oldWidth = 0;
                         }
                     });
                 }
@@ -275,6 +289,7 @@ namespace MetroSidebar.Store
             if (Search_txtbx.Text.Length >= 1 && !string.IsNullOrWhiteSpace(Search_txtbx.Text))
             {
                 page = 0;
+                oldWidth = 0;
                 Tiles_scrollviewer.ScrollToHome();
                 _searchKey = Search_txtbx.Text;
                 Search(Search_txtbx.Text);

@@ -140,7 +140,7 @@ namespace MetroSidebar.Store
 							{
 								bw.Write(streamBytes);
 								// Validates the stream just written, so a corrupt download is
-								// reported as false even though the file stays on disk.
+								// reported as false and removed below.
 								if (ImageConverters.IsValidImage(bw.BaseStream))
 								{
 									result = true;
@@ -195,6 +195,11 @@ namespace MetroSidebar.Store
 							bw.Close();
 						}
 					}
+				}
+				// A rejected download is not kept, or its size would pass for a cached copy.
+				if (!result)
+				{
+					File.Delete(localPath);
 				}
 				this.imageResponse.Close();
 			}

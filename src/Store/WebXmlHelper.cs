@@ -18,25 +18,29 @@ public class WebXmlHelper
 		if (string.IsNullOrEmpty(url)) {
 			return string.Empty;
 		}
-		System.Net.WebClient webClient = new System.Net.WebClient();
+		using System.Net.WebClient webClient = new System.Net.WebClient();
 		System.Net.IWebProxy systemWebProxy = System.Net.WebRequest.GetSystemWebProxy();
 		systemWebProxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
 		webClient.UseDefaultCredentials = true;
 		webClient.Proxy = systemWebProxy;
 		webClient.Headers["User-Agent"] = "Mozilla/4.0 (Compatible; Windows NT 5.1; MSIE 8.0) (compatible; MSIE 8.0; Windows NT 5.1;)";
+		System.IO.StreamReader streamReader = null;
 		try {
-			System.IO.StreamReader streamReader = new System.IO.StreamReader(webClient.OpenRead(url));
+			streamReader = new System.IO.StreamReader(webClient.OpenRead(url));
 			string text = streamReader.ReadLine();
-			// A declaration such as encoding="utf-8" gives the name starting 10 characters after
-			// "encoding", up to the next quote.
+			// A declaration such as encoding="utf-8" or encoding='utf-8' gives the name starting 10
+			// characters after "encoding", up to the next quote.
 			if (text.Contains("encoding")) {
 				string text2 = text.Substring(text.IndexOf("encoding") + 10);
-				text2 = text2.Substring(0, text2.IndexOf('"'));
+				text2 = text2.Substring(0, text2.IndexOfAny(new[] { '"', '\'' }));
 				streamReader.Close();
 				// The first line was decoded with the default reader, so the document is fetched
 				// again with the declared encoding, and the already-read line is dropped.
 				streamReader = new StreamReader(webClient.OpenRead(url), Encoding.GetEncoding(text2));
 				text = "";
+			} else if (!streamReader.EndOfStream) {
+				// ReadLine dropped the first line's break.
+				text += "\n";
 			}
 		
 			if (parseUrl)
@@ -46,6 +50,8 @@ public class WebXmlHelper
 			return text + streamReader.ReadToEnd();
 		}catch {
 			return string.Empty;
+		} finally {
+			if (streamReader != null) streamReader.Close();
 		}
 		
 	}

@@ -32,12 +32,14 @@ namespace MetroSidebar.Tests
         public void StoreRepliesAreReadInTheirDeclaredEncodingAndEchoTheUrl()
         {
             string document = "<?xml version=\"1.0\" encoding=\"iso-8859-1\"?>\n<tiles><tile name=\"Café\"/></tiles>";
-            using (LocalServer store = new LocalServer(r => document, Encoding.Latin1))
+            string singleQuoted = document.Replace('"', '\'');
+            using (LocalServer store = new LocalServer(r => r.Url.Query.Contains("id=2") ? singleQuoted : document, Encoding.Latin1))
             {
                 string url = store.Url + "tiles/overview?id=1";
 
                 Assert.Equal(document + url, WebXmlHelper.GetXml(url, true));
                 Assert.Equal(document, WebXmlHelper.GetXml(url, false));
+                Assert.Equal(singleQuoted, WebXmlHelper.GetXml(store.Url + "tiles/overview?id=2", false));
             }
             Assert.Equal("", WebXmlHelper.GetXml("http://127.0.0.1:" + LocalServer.FreePort() + "/tiles/overview?id=1", true));
         }
