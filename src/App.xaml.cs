@@ -82,7 +82,8 @@ namespace MetroSidebar
         }
         static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            // The finally block makes sure shutdown still happens if tracking or logging throws.
+            // The finally block makes sure shutdown still happens if tracking or logging throws;
+            // it runs on the UI thread, whichever thread raised the exception.
             try
             {
                 AutoMeasurement.Client.TrackException("Unhandled UI Exception: " + (e.ExceptionObject as Exception).Message, true);
@@ -90,7 +91,7 @@ namespace MetroSidebar
             }
             finally
             {
-                Application.Current.Shutdown();
+                Application.Current.Dispatcher.Invoke(new Action(() => Application.Current.Shutdown()));
             }
         }
 

@@ -269,11 +269,14 @@ namespace MetroSidebar
 
         /// <summary>
         /// The names do not match the tests: this one is true near the top edge (Y at most Top +
-        /// area).
+        /// area), with the device-pixel pointer converted to DIPs.
         /// </summary>
         private static bool IsMouseInBottom(double MousePosY, double area)
         {
-            if (MousePosY <= App._mainWindow.Top + area)
+            PresentationSource source = PresentationSource.FromVisual(App._mainWindow);
+            double dpiY = 96.0 * source.CompositionTarget.TransformToDevice.M22;
+
+            if (MousePosY * 96 / dpiY <= App._mainWindow.Top + area)
             {
                 return true;
             }
@@ -282,12 +285,14 @@ namespace MetroSidebar
         }
 
         /// <summary>
-        /// Measures from ActualHeight alone, ignoring Top, so on a screen with a non-zero top this
-        /// band is shifted.
+        /// True near the bottom edge: the DIP pointer at least Top + ActualHeight - area.
         /// </summary>
         private static bool IsMouseInTop(double MousePosY, double area)
         {
-            if (MousePosY >= App._mainWindow.ActualHeight - area)
+            PresentationSource source = PresentationSource.FromVisual(App._mainWindow);
+            double dpiY = 96.0 * source.CompositionTarget.TransformToDevice.M22;
+
+            if (MousePosY * 96 / dpiY >= App._mainWindow.Top + App._mainWindow.ActualHeight - area)
             {
                 return true;
             }

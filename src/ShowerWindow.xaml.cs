@@ -48,10 +48,10 @@ namespace MetroSidebar {
 
 		/// <summary>
 		/// The 50 ms timer runs all the time; the bar only appears once the stopwatch, started by a
-		/// delayed show, passes the configured delay.
+		/// delayed show, is running and passes the configured delay, which may be zero.
 		/// </summary>
 		private void _showerTimer_Tick(object sender, EventArgs e) {
-			if (_showerStopwatch.ElapsedMilliseconds >= SettingsManager.ActivationBarDelay) {
+			if (_showerStopwatch.IsRunning && _showerStopwatch.ElapsedMilliseconds >= SettingsManager.ActivationBarDelay) {
 				show();
 			}
 		}

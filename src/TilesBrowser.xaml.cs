@@ -196,7 +196,7 @@ namespace MetroSidebar
 
             // Paired with EndEditNavigators on closing, so the main window's navigators stay in
             // edit mode only while this browser is open.
-            App._mainWindow.navigator_ctrl.AddNavigator();
+            App._mainWindow.navigator_ctrl.StartEditNavigators();
         }
 
         private void Add_btn_Click(object sender, RoutedEventArgs e)

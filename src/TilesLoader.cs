@@ -52,7 +52,12 @@ namespace MetroSidebar
             }
             catch { }
 
-            string[] dirs = Directory.GetDirectories(dir);
+            string[] dirs = new string[0];
+            try
+            {
+                dirs = Directory.GetDirectories(dir);
+            }
+            catch { }
             foreach (string item in dirs)
             {
                 try

@@ -83,7 +83,7 @@ namespace MetroSidebar.Controls
         {
             _isShown = true;
 
-            MetroSidebarLib.WinAPI.SetForegroundWindow(new WindowInteropHelper(this).Handle);
+            MetroSidebarLib.WinAPI.SetForegroundWindow(new WindowInteropHelper(this).EnsureHandle());
 
             // The window is 300 wide, so this puts it just left of the sidebar. Its 400 height
             // puts its bottom edge at the sidebar's height.

@@ -71,6 +71,11 @@ namespace MetroSidebar.Controls
 
         public bool _isShown = false;
 
+        /// <summary>
+        /// The buttons RefreshTags has wired, held weakly so that a removed button can go.
+        /// </summary>
+        private System.Runtime.CompilerServices.ConditionalWeakTable<RadioButton, object> _wiredButtons = new System.Runtime.CompilerServices.ConditionalWeakTable<RadioButton, object>();
+
         public Navigator()
         {
             InitializeComponent();
@@ -209,8 +214,9 @@ namespace MetroSidebar.Controls
         {
             foreach (RadioButton rd in Navigats_stkpnl.Children)
             {
-                // Handlers are added on every call, so older buttons collect duplicate handlers;
-                // the index is read at event time, so it follows reordering.
+                // Each button is wired once, on the first call that sees it; the index is read at
+                // event time, so it follows reordering.
+                if (!_wiredButtons.TryAdd(rd, null)) continue;
                 rd.Click += (param0, param1) => TilesLoader.MoveToContainer(Navigats_stkpnl.Children.IndexOf(rd));
                 rd.MouseEnter += (param0, param1) =>
                 {
@@ -262,9 +268,9 @@ namespace MetroSidebar.Controls
 
         private void Scroll_btn_Click(object sender, RoutedEventArgs e)
         {
-            // The click only scrolls a step when released within 500 ms of the press; longer holds
-            // already scrolled continuously.
-            if (_delayStopwatch.ElapsedMilliseconds < 500)
+            // The click only scrolls a step when released before continuous scrolling starts, 160
+            // ms after the press; longer holds already scrolled continuously.
+            if (_delayStopwatch.ElapsedMilliseconds < 160)
                 Scroll();
         }
 

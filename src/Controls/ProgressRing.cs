@@ -134,12 +134,12 @@ namespace MetroSidebar.Controls
         void timer_Tick(object sender, EventArgs e)
         {
             NewPosition -= 20;
-            image.Margin = new Thickness(NewPosition, 0, 0, 0);
-            // After the last frame, -2540, the offset goes back to 0 so the strip loops forever.
+            // After the last frame, -2520, the offset goes back to 0 so the strip loops forever.
             if (NewPosition <= -2540)
             {
                 NewPosition = 0;
             }
+            image.Margin = new Thickness(NewPosition, 0, 0, 0);
         }
     }
 }

@@ -389,8 +389,8 @@ namespace MetroSidebar.Controls
             // Screen pixels are divided by the DPI scale so the drag window is placed in WPF
             // device-independent units.
             App._movingTile.startposScreen = new System.Windows.Point(System.Windows.Forms.Control.MousePosition.X / scaleX, System.Windows.Forms.Control.MousePosition.Y / scaleY);
-            // Each press adds this handler again, so after several presses it runs more than once
-            // per tick.
+            // Taken off first, so the handler runs once per tick however often the tile is pressed.
+            MovingTimer.Tick -= dispatcherTimer_Tick;
             MovingTimer.Tick += dispatcherTimer_Tick;
             MovingTimer.Interval = new TimeSpan(0, 0, 0, 0, 1);
             MovingTimer.Start();

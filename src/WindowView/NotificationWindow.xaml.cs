@@ -21,6 +21,12 @@ namespace MetroSidebar.WindowView
         public NotificationWindow()
         {
             InitializeComponent();
+            // Added once here; PrepareToHide only restarts the timer.
+            hideTimer.Tick += (param0, param1) =>
+            {
+                hideTimer.Stop();
+                ((Storyboard)Resources["OnUnLoad"]).Begin();
+            };
         }
 
         public void Display(string title, string content, Action action)
@@ -80,11 +86,6 @@ namespace MetroSidebar.WindowView
         private void PrepareToHide()
         {
             hideTimer.Interval = TimeSpan.FromSeconds(5);
-            hideTimer.Tick += (param0, param1) =>
-            {
-                hideTimer.Stop();
-                ((Storyboard)Resources["OnUnLoad"]).Begin();
-            };
             hideTimer.Start();
         }
 
