@@ -194,9 +194,9 @@ namespace MetroSidebar
             
             Activate();
 
-            // Paired with EndEditNavigators on closing, so the main window's navigators stay in
-            // edit mode only while this browser is open.
-            App._mainWindow.navigator_ctrl.StartEditNavigators();
+            // A blank page to add tiles to while this browser is open; EndEditNavigators on closing
+            // drops it again if it is still empty.
+            App._mainWindow.navigator_ctrl.AddNavigator();
         }
 
         private void Add_btn_Click(object sender, RoutedEventArgs e)
