@@ -240,7 +240,7 @@ namespace MetroSidebar
 
                     // Triggers only within 15 px of the window's right edge and near the top or
                     // bottom of the window; the HideShower branch needs only the X test to fail.
-                    if ((IsMouseInLeft(MousePosX, 15) && (IsMouseInBottom(MousePosY, 5)) || (IsMouseInLeft(MousePosX, 15) && IsMouseInTop(MousePosY, 5))))
+                    if ((IsMouseInRight(MousePosX, 15) && (IsMouseInTop(MousePosY, 5)) || (IsMouseInRight(MousePosX, 15) && IsMouseInBottom(MousePosY, 5))))
                     {
                         if (!MetroSidebarLib.User32.IsWindowVisibleAtPoint(App._mainWindow) && !MetroSidebarLib.SettingsManager.IsDocked && !App._showerWindow._isShown)
                         {
@@ -257,7 +257,7 @@ namespace MetroSidebar
                     }
                     else
                     {
-                        if (!IsMouseInLeft(MousePosX, 15))
+                        if (!IsMouseInRight(MousePosX, 15))
                         {
                             App._showerWindow.HideShower();
                         }
@@ -268,10 +268,10 @@ namespace MetroSidebar
         }
 
         /// <summary>
-        /// The names do not match the tests: this one is true near the top edge (Y at most Top +
-        /// area), with the device-pixel pointer converted to DIPs.
+        /// True near the top edge (Y at most Top + area), with the device-pixel pointer converted
+        /// to DIPs.
         /// </summary>
-        private static bool IsMouseInBottom(double MousePosY, double area)
+        private static bool IsMouseInTop(double MousePosY, double area)
         {
             PresentationSource source = PresentationSource.FromVisual(App._mainWindow);
             double dpiY = 96.0 * source.CompositionTarget.TransformToDevice.M22;
@@ -287,7 +287,7 @@ namespace MetroSidebar
         /// <summary>
         /// True near the bottom edge: the DIP pointer at least Top + ActualHeight - area.
         /// </summary>
-        private static bool IsMouseInTop(double MousePosY, double area)
+        private static bool IsMouseInBottom(double MousePosY, double area)
         {
             PresentationSource source = PresentationSource.FromVisual(App._mainWindow);
             double dpiY = 96.0 * source.CompositionTarget.TransformToDevice.M22;
@@ -304,7 +304,7 @@ namespace MetroSidebar
         /// Converts the device-pixel pointer to DIPs and tests a band `area` wide ending at the
         /// window's right edge.
         /// </summary>
-        private static bool IsMouseInLeft(double MousePosX, double area)
+        private static bool IsMouseInRight(double MousePosX, double area)
         {
             PresentationSource source = PresentationSource.FromVisual(App._mainWindow);
             double dpiX = 96.0 * source.CompositionTarget.TransformToDevice.M11;
@@ -346,16 +346,16 @@ namespace MetroSidebar
         /// Runs every 3 s until it is not a first launch or the demo window has been shown; the
         /// inline control and analytics event fire only once per run.
         /// </summary>
-        public static void SetMemoryTimer()
+        public static void SetDemoTimer()
         {
             bool isDemoViewShown = false;
 
-            DispatcherTimer _memoryTimer = new DispatcherTimer()
+            DispatcherTimer _demoTimer = new DispatcherTimer()
             {
                 Interval = TimeSpan.FromSeconds(3)
             };
 
-            _memoryTimer.Tick += new EventHandler(delegate
+            _demoTimer.Tick += new EventHandler(delegate
             {
                 if (GeneralHelper.IsFirstLaunch())
                 {
@@ -371,17 +371,17 @@ namespace MetroSidebar
                         if (!ScreenManager.IsForegroundFullScreen())
                         {
                             App._demoWindow.ShowWindow();
-                            _memoryTimer.Stop();
+                            _demoTimer.Stop();
                         }
                     }
                 }
                 else
                 {
-                    _memoryTimer.Stop();
+                    _demoTimer.Stop();
                 }
             }
             );
-            _memoryTimer.Start();
+            _demoTimer.Start();
         }
 
         #endregion Demo Watcher

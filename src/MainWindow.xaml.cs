@@ -143,7 +143,7 @@ namespace MetroSidebar
             }
             Interactions.SetPositionTimer();
             Interactions.SetMousePosTimer();
-            Interactions.SetMemoryTimer();
+            Interactions.SetDemoTimer();
             Interactions.SetAutoSearchTimer();
             Interactions.SetActivationTimer();
             Interactions.SetNotificationsWatcher();
