@@ -50,14 +50,14 @@ namespace MetroSidebar
             {
                 // Element 0 is the program path, so only the first real argument is kept and any
                 // further ones are ignored.
-                str = arrArguments[1];
+                _argument = arrArguments[1];
 
             }
             else
             {
                 // With no arguments, ReadArgument matches no option and only shows or activates
                 // the main window.
-                str = "/default";
+                _argument = "/default";
             }
 
             // Only the first instance builds and runs the App; any later launch leaves Main here
@@ -107,11 +107,11 @@ namespace MetroSidebar
         {
             if (args.Count > 1)
             {
-                str = args[1];
+                _argument = args[1];
             }
             else
             {
-                str = "/default";
+                _argument = "/default";
             }
             
             ReadArgument();
@@ -230,15 +230,15 @@ namespace MetroSidebar
         /// This holds the single argument shared by Main, SignalExternalCommandLineArgs and
         /// ReadArgument, and is set before each ReadArgument call.
         /// </summary>
-        public static string str;
+        public static string _argument;
 
         private void ReadArgument()
         {
 
-            if (str.Contains("/overview"))
+            if (_argument.Contains("/overview"))
             {
                 // For example, "/overview=42" gives the uid "42".
-                string uid = str.Replace("/overview=", "");
+                string uid = _argument.Replace("/overview=", "");
                 try
                 {
 

@@ -97,20 +97,20 @@ namespace MetroSidebar
         }
 
         /// <summary>
-        /// Only installed tiles are searched. If no path matches, env is a fresh RadioButton with
-        /// no Tag, UpdatePreview throws, and the catch swallows it, leaving the current preview in
-        /// place.
+        /// Only installed tiles are searched. If no path matches, selected is a fresh RadioButton
+        /// with no Tag, UpdatePreview throws, and the catch swallows it, leaving the current preview
+        /// in place.
         /// </summary>
         public void SelectTile(string tilePath)
         {
-            RadioButton env = new RadioButton();
+            RadioButton selected = new RadioButton();
             foreach (RadioButton item in InstalledTiles_stkpnl.Children)
             {
                 if (((MetroSidebarLib.TileManager.Tile)item.Tag).path == tilePath)
                 {
                     item.IsChecked = true;
                     Tiles_scrollviewer.ScrollToBottom();
-                    env = item;
+                    selected = item;
                     Local_tabitem.IsSelected = true;
                     StoreDownloads_ctrl.Hide();
                 }
@@ -119,7 +119,7 @@ namespace MetroSidebar
             RefreshRightSide();
             try
             {
-                UpdatePreview(env);
+                UpdatePreview(selected);
             }
             catch { }
         }

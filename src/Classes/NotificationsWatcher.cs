@@ -15,7 +15,7 @@ namespace MetroSidebar.Classes
 {
     public class NotificationsWatcher
     {
-        DispatcherTimer Mainframe_loader = new DispatcherTimer();
+        DispatcherTimer _notificationTimer = new DispatcherTimer();
 
         StringBuilder m_Sb;
         bool m_bDirty;
@@ -30,9 +30,9 @@ namespace MetroSidebar.Classes
             m_bDirty = false;
             m_bIsWatching = false;
 
-            Mainframe_loader.Tick += Mainframe_loader_Tick;
-            Mainframe_loader.Interval = new TimeSpan(0, 0, 0, 0, 1);
-            Mainframe_loader.Start();
+            _notificationTimer.Tick += _notificationTimer_Tick;
+            _notificationTimer.Interval = new TimeSpan(0, 0, 0, 0, 1);
+            _notificationTimer.Start();
             StartWatching();
         }
 
@@ -56,7 +56,7 @@ namespace MetroSidebar.Classes
             }
         }
 
-        private void Mainframe_loader_Tick(object sender, EventArgs e)
+        private void _notificationTimer_Tick(object sender, EventArgs e)
         {
             if (m_bDirty)
             {

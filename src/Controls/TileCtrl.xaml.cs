@@ -24,7 +24,7 @@ namespace MetroSidebar.Controls
         private DispatcherTimer _LoadingTimer = new DispatcherTimer();
         public bool _isStartup = false;
         private DispatcherTimer MovingTimer = new DispatcherTimer();
-        private Point _firstMargin;
+        private Point _pressPoint;
         private int pos = 2;
 
         public TileCtrl(Tile tile, bool moving)
@@ -323,12 +323,12 @@ namespace MetroSidebar.Controls
         public void Freeze()
         {
             BitmapImage image = null;
-            if (this.dd.ActualWidth > 0.0)
+            if (this.Content_grd.ActualWidth > 0.0)
             {
                 try
                 {
                     image = null;
-                    image = CaptureElement.SaveGrid(this.dd, 96);
+                    image = CaptureElement.SaveGrid(this.Content_grd, 96);
                 }
                 catch
                 {
@@ -377,13 +377,13 @@ namespace MetroSidebar.Controls
         }
         private void me_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var drain = Control.MousePosition.X;
-            var drain2 = Control.MousePosition.Y;
+            var mouseX = Control.MousePosition.X;
+            var mouseY = Control.MousePosition.Y;
             System.Windows.PresentationSource source = System.Windows.PresentationSource.FromVisual(App._mainWindow);
             double scaleX = source.CompositionTarget.TransformToDevice.M11;
             double scaleY = source.CompositionTarget.TransformToDevice.M22;
 
-            _firstMargin = new System.Windows.Point(drain, drain2);
+            _pressPoint = new System.Windows.Point(mouseX, mouseY);
             App._movingTile = new MovingTile();
             App._movingTile.startpos = new System.Windows.Point(e.GetPosition(this).X, e.GetPosition(this).Y);
             // Screen pixels are divided by the DPI scale so the drag window is placed in WPF
@@ -398,11 +398,11 @@ namespace MetroSidebar.Controls
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
-            var drain = Control.MousePosition.X;
-            var drain2 = Control.MousePosition.Y;
+            var mouseX = Control.MousePosition.X;
+            var mouseY = Control.MousePosition.Y;
             // Once the pointer moves more than 7 pixels from the press point, the drag preview is
             // prepared.
-            if (((drain2 >= (_firstMargin.Y + 7)) || (drain >= (_firstMargin.X + 7))) || ((drain2 <= (_firstMargin.Y - 7)) || (drain <= (_firstMargin.X - 7))))
+            if (((mouseY >= (_pressPoint.Y + 7)) || (mouseX >= (_pressPoint.X + 7))) || ((mouseY <= (_pressPoint.Y - 7)) || (mouseX <= (_pressPoint.X - 7))))
             {
                 App._movingTile.LoadPreview(CaptureElement.SaveGrid(Main_grd, 96));
 
@@ -422,7 +422,7 @@ namespace MetroSidebar.Controls
             }
             // Past 15 pixels the drag begins: the tile is replaced by a same-sized placeholder in
             // its slot and the floating preview is shown.
-            if (((drain2 >= (_firstMargin.Y + 15)) || (drain >= (_firstMargin.X + 15))) || ((drain2 <= (_firstMargin.Y - 15)) || (drain <= (_firstMargin.X - 15))))
+            if (((mouseY >= (_pressPoint.Y + 15)) || (mouseX >= (_pressPoint.X + 15))) || ((mouseY <= (_pressPoint.Y - 15)) || (mouseX <= (_pressPoint.X - 15))))
             {
                 MovingTimer.Stop();
                 App._movingTile.NewTile._isMoving = true;

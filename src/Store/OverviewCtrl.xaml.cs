@@ -92,12 +92,12 @@ namespace MetroSidebar.Store
                                     {
                                         button.IsEnabled = true;
                                         Image image = new Image();
-                                        var bitmap_wlp_local = BitmapImageLoader.LoadBitmapImageByStreamSource(GeneralHelper.AppData_SharedFolder + preview);
-                                        if (bitmap_wlp_local != null)
+                                        var bitmap = BitmapImageLoader.LoadBitmapImageByStreamSource(GeneralHelper.AppData_SharedFolder + preview);
+                                        if (bitmap != null)
                                         {
-                                            image.Width = bitmap_wlp_local.PixelWidth;
-                                            image.Height = bitmap_wlp_local.PixelHeight;
-                                            image.Source = bitmap_wlp_local;
+                                            image.Width = bitmap.PixelWidth;
+                                            image.Height = bitmap.PixelHeight;
+                                            image.Source = bitmap;
                                         }
                                         button.Content = image;
                                         // Only the first thumb is auto-checked, and only while no
@@ -137,15 +137,15 @@ namespace MetroSidebar.Store
                 {
                     return;
                 }
-                var bitmap_wlp_local = BitmapImageLoader.LoadBitmapImageByStreamSource(GeneralHelper.AppData_SharedFolder + preview);
+                var bitmap = BitmapImageLoader.LoadBitmapImageByStreamSource(GeneralHelper.AppData_SharedFolder + preview);
 
-                if (bitmap_wlp_local != null)
+                if (bitmap != null)
                 {
                     // Pixel size is used as the natural size. The XAML MaxHeight of 160 with
                     // Uniform stretch still caps the height.
-                    Preview_img.Width = bitmap_wlp_local.PixelWidth;
-                    Preview_img.Height = bitmap_wlp_local.PixelHeight;
-                    Preview_img.Source = bitmap_wlp_local;
+                    Preview_img.Width = bitmap.PixelWidth;
+                    Preview_img.Height = bitmap.PixelHeight;
+                    Preview_img.Source = bitmap;
                 }
                 ((Storyboard)this.Resources["PreviewAnim"]).Begin();
             }
@@ -613,7 +613,7 @@ namespace MetroSidebar.Store
          /// <summary>
          /// The newest GetInnfo's request, set before its thread starts.
          /// </summary>
-         string _currentUrl = "jj";
+         string _currentUrl = "";
          /// <summary>
          /// True at construction and after each Hide; false once any thumb has been checked.
          /// </summary>

@@ -25,7 +25,7 @@ namespace MetroSidebar.Store
         }
         int page = 0;
         int pageType = 0;
-        string _currentUrl = "jj";
+        string _currentUrl = "";
         bool _isSearching = false;
         private void Search_txtbx_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -152,9 +152,9 @@ namespace MetroSidebar.Store
                         this.Dispatcher.Invoke((Action)delegate()
                         {
                             if (url != _currentUrl) return;
-                            // _blue is captured by the click handler below, so each tile opens its
-                            // own details.
-                            var _blue = new OnlineTile()
+                            // onlineTile is captured by the click handler below, so each tile opens
+                            // its own details.
+                            var onlineTile = new OnlineTile()
                             {
                                 Name = d.name,
                                 Publisher = d.publisher,
@@ -163,12 +163,12 @@ namespace MetroSidebar.Store
                                 Score = UnNullableInt(d.score),
                                 Id = d.id,
                             };
-                            StoreTile r = new StoreTile(_blue);
-                            r.Main_btn.Click += delegate
+                            StoreTile storeTile = new StoreTile(onlineTile);
+                            storeTile.Main_btn.Click += delegate
                             {
-                                Overview_ctrl.Show(_blue);
+                                Overview_ctrl.Show(onlineTile);
                             };
-                            TilesContainer_wrppnl.Children.Add(r);
+                            TilesContainer_wrppnl.Children.Add(storeTile);
                         });
                     }
                     // _isSearching is cleared only here, after the tiles are in the panel, so
@@ -240,11 +240,11 @@ namespace MetroSidebar.Store
         /// An empty or null score gives 0; a non-numeric score throws FormatException, which ends
         /// the whole result load in the catch.
         /// </summary>
-        private int UnNullableInt(string String)
+        private int UnNullableInt(string value)
         {
-            if (!string.IsNullOrEmpty(String))
+            if (!string.IsNullOrEmpty(value))
             {
-                return Convert.ToInt32(String);
+                return Convert.ToInt32(value);
             }
             else
             {

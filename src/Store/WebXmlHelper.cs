@@ -27,27 +27,27 @@ public class WebXmlHelper
 		System.IO.StreamReader streamReader = null;
 		try {
 			streamReader = new System.IO.StreamReader(webClient.OpenRead(url));
-			string text = streamReader.ReadLine();
+			string firstLine = streamReader.ReadLine();
 			// A declaration such as encoding="utf-8" or encoding='utf-8' gives the name starting 10
 			// characters after "encoding", up to the next quote.
-			if (text.Contains("encoding")) {
-				string text2 = text.Substring(text.IndexOf("encoding") + 10);
-				text2 = text2.Substring(0, text2.IndexOfAny(new[] { '"', '\'' }));
+			if (firstLine.Contains("encoding")) {
+				string encodingName = firstLine.Substring(firstLine.IndexOf("encoding") + 10);
+				encodingName = encodingName.Substring(0, encodingName.IndexOfAny(new[] { '"', '\'' }));
 				streamReader.Close();
 				// The first line was decoded with the default reader, so the document is fetched
 				// again with the declared encoding, and the already-read line is dropped.
-				streamReader = new StreamReader(webClient.OpenRead(url), Encoding.GetEncoding(text2));
-				text = "";
+				streamReader = new StreamReader(webClient.OpenRead(url), Encoding.GetEncoding(encodingName));
+				firstLine = "";
 			} else if (!streamReader.EndOfStream) {
 				// ReadLine dropped the first line's break.
-				text += "\n";
+				firstLine += "\n";
 			}
 		
 			if (parseUrl)
 			{
-				return text + streamReader.ReadToEnd() + url;
+				return firstLine + streamReader.ReadToEnd() + url;
 			}
-			return text + streamReader.ReadToEnd();
+			return firstLine + streamReader.ReadToEnd();
 		}catch {
 			return string.Empty;
 		} finally {
