@@ -28,7 +28,7 @@ namespace MetroSidebar.Classes
                                 {
                                     App._mainWindow.NewUpdate_txtblck.Text = "New version (" + UpdateManager._updateData.Version + ") is available!";
                                     App._mainWindow.Install_btn.Content = "Download now!";
-                                    App._mainWindow.Install_btn.Click += (param0, param1) =>
+                                    App._mainWindow.Install_btn.Click += (_, _) =>
                                     {
                                         App._mainWindow.UpdateView_grd.Visibility = Visibility.Hidden;
                                         UpdateManager.VisitDownloadPage();
@@ -55,7 +55,7 @@ namespace MetroSidebar.Classes
                                         if (UpdateManager._updateData.Dynamic == true)
                                         {
                                             App._mainWindow.Install_btn.Content = "Download now!";
-                                            App._mainWindow.Install_btn.Click += (param0, param1) =>
+                                            App._mainWindow.Install_btn.Click += (_, _) =>
                                             {
                                                 App._mainWindow.UpdateView_grd.Visibility = Visibility.Hidden;
                                                 UpdateManager.VisitDownloadPage();
@@ -64,7 +64,7 @@ namespace MetroSidebar.Classes
                                         else
                                         {
                                             App._mainWindow.Install_btn.Content = "Install now!";
-                                            App._mainWindow.Install_btn.Click += (param0, param1) =>
+                                            App._mainWindow.Install_btn.Click += (_, _) =>
                                             {
                                                 App._mainWindow.UpdateView_grd.Visibility = Visibility.Hidden;
                                                 UpdateManager.StartUpdaterProcess(UpdateManager._updateData.Version.ToString());

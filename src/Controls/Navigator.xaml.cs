@@ -217,8 +217,8 @@ namespace MetroSidebar.Controls
                 // Each button is wired once, on the first call that sees it; the index is read at
                 // event time, so it follows reordering.
                 if (!_wiredButtons.TryAdd(rd, null)) continue;
-                rd.Click += (param0, param1) => TilesLoader.MoveToContainer(Navigats_stkpnl.Children.IndexOf(rd));
-                rd.MouseEnter += (param0, param1) =>
+                rd.Click += (_, _) => TilesLoader.MoveToContainer(Navigats_stkpnl.Children.IndexOf(rd));
+                rd.MouseEnter += (_, _) =>
                 {
                     if (isEdit)
                     {
@@ -226,7 +226,7 @@ namespace MetroSidebar.Controls
                         _JumperTimer.Start();
                     }
                 };
-                rd.MouseLeave += (param0, param1) =>
+                rd.MouseLeave += (_, _) =>
                 {
                     _JumperTimer.Stop();
                 };
@@ -285,8 +285,8 @@ namespace MetroSidebar.Controls
 
             // Removing a new lambda never matches an earlier one, so this line has no effect; the
             // handler added next stays attached.
-            scrollQueue.Completed -= (param0, param1) => defreeze();
-            scrollQueue.Completed += (param0, param1) => defreeze();
+            scrollQueue.Completed -= (_, _) => defreeze();
+            scrollQueue.Completed += (_, _) => defreeze();
         }
 
         private void Scroll()

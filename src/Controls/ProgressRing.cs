@@ -58,7 +58,7 @@ namespace MetroSidebar.Controls
 
             if (dpd != null)
             {
-                dpd.AddValueChanged(this, (param0, param1) =>
+                dpd.AddValueChanged(this, (_, _) =>
                     {
                         if (this.Visibility == Visibility.Visible)
                         {
@@ -79,7 +79,7 @@ namespace MetroSidebar.Controls
 
             if (dpdOpacity != null)
             {
-                dpdOpacity.AddValueChanged(this, (param0, param1) =>
+                dpdOpacity.AddValueChanged(this, (_, _) =>
                 {
                     if (this.Opacity > 0)
                     {

@@ -407,7 +407,7 @@ namespace MetroSidebar.Store
                         this.Dispatcher.Invoke(new Action(() =>
                         {
                             if (url != _currentUrl) return;
-                            _storeBrowserParent.ConnectionProb_ctrl.Back_btn.Click += (param0, param1) =>
+                            _storeBrowserParent.ConnectionProb_ctrl.Back_btn.Click += (_, _) =>
                             {
                                 _storeBrowserParent.ConnectionProb_ctrl.Hide();
                             };
@@ -552,7 +552,7 @@ namespace MetroSidebar.Store
                                 if (!string.IsNullOrEmpty(btn.Tag.ToString()))
                                 {
                                     LoadThumb(btn.Tag.ToString());
-                                    btn.Checked += (param0, param1) =>
+                                    btn.Checked += (_, _) =>
                                         {
                                             // Any check, automatic or by the user, stops the
                                             // auto-jump to the first thumb.

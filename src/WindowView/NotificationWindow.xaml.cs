@@ -22,7 +22,7 @@ namespace MetroSidebar.WindowView
         {
             InitializeComponent();
             // Added once here; PrepareToHide only restarts the timer.
-            hideTimer.Tick += (param0, param1) =>
+            hideTimer.Tick += (_, _) =>
             {
                 hideTimer.Stop();
                 ((Storyboard)Resources["OnUnLoad"]).Begin();
