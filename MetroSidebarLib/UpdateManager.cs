@@ -36,7 +36,7 @@ namespace MetroSidebarLib
 
         private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-        public static Version CurrentVesion
+        public static Version CurrentVersion
         {
             get { return (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version; }
         }
@@ -47,7 +47,7 @@ namespace MetroSidebarLib
         }
 
         /// <summary>
-        /// True when the update information at url names a version newer than CurrentVesion;
+        /// True when the update information at url names a version newer than CurrentVersion;
         /// false on no answer or no newer version.
         /// </summary>
         public static bool CheckForUpdates(string url)
@@ -64,7 +64,7 @@ namespace MetroSidebarLib
                     Info = update.Elements("info").Select(i => i.Value).ToList(),
                 };
                 _updateData = data;
-                return data.Version > CurrentVesion;
+                return data.Version > CurrentVersion;
             }
             catch
             {

@@ -23,7 +23,7 @@ namespace MetroSidebar {
 		public About() {
 			InitializeComponent();
 
-			Version_txtblck.Text = "Version: " + UpdateManager.CurrentVesion.ToString();
+			Version_txtblck.Text = "Version: " + UpdateManager.CurrentVersion.ToString();
 		}
 
 		//Visit Email

@@ -48,8 +48,8 @@ namespace MetroSidebar
      
         public void LoadUi()
         {
-            MetroSidebar.Classes.UIhelper.SetMainWindowBakground(new BrushConverter().ConvertFromInvariantString(SettingsManager.Background) as Brush);
-            MetroSidebar.Classes.UIhelper.SetMainWindowBakgroundOpacity(SettingsManager.Opacity);
+            MetroSidebar.Classes.UIhelper.SetMainWindowBackground(new BrushConverter().ConvertFromInvariantString(SettingsManager.Background) as Brush);
+            MetroSidebar.Classes.UIhelper.SetMainWindowBackgroundOpacity(SettingsManager.Opacity);
         }
 
 

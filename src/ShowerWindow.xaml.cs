@@ -21,7 +21,7 @@ namespace MetroSidebar {
 		private bool _isAnimating = false;
 		private DispatcherTimer _showerTimer = new DispatcherTimer();
 		private DispatcherTimer _animatorTimer = new DispatcherTimer();
-		private bool _clicked, _isEmidiate;
+		private bool _clicked, _isImmediate;
 		private Stopwatch _showerStopwatch = new Stopwatch();
 
 		public ShowerWindow() {
@@ -74,14 +74,14 @@ namespace MetroSidebar {
 		}
 
 		//Show Shower
-		public void ShowShower(bool isimediate) {
+		public void ShowShower(bool isImmediate) {
 			this._clicked = false;
 
 			// An immediate show turns off hiding until the next hide animation, and it skips the
 			// sweep animation.
-			if (isimediate) {
+			if (isImmediate) {
 				if (!(_isShown)) {
-					_isEmidiate = true;
+					_isImmediate = true;
 					_canHide = false;
 					SetLayout(TotalHeight);
 					_isShown = true;
@@ -110,7 +110,7 @@ namespace MetroSidebar {
 				_showerStopwatch.Stop();
 
 				if (!(_isAnimating)) {
-					_isEmidiate = false;
+					_isImmediate = false;
 					_isAnimating = true;
 					((Storyboard)this.Resources["HideAnim"]).Begin();
 				}
@@ -168,7 +168,7 @@ namespace MetroSidebar {
 		/// </summary>
 		private void Storyboard_Completed_1(object sender, EventArgs e) {
 			_isAnimating = false;
-			if (!_isEmidiate) {
+			if (!_isImmediate) {
 				((Storyboard)this.Resources["AnimatorAnim"]).Begin();
 			}
 		}

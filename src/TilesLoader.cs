@@ -184,7 +184,7 @@ namespace MetroSidebar
                 // Navigator buttons are rebuilt on any system preference change.
                 Microsoft.Win32.SystemEvents.UserPreferenceChanging += new Microsoft.Win32.UserPreferenceChangingEventHandler(delegate (object sender, Microsoft.Win32.UserPreferenceChangingEventArgs e)
                 {
-                    App._mainWindow.navigator_ctrl.Navigats_stkpnl.Children.Clear();
+                    App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children.Clear();
                     foreach (TileContainerCtrl tileContainerCtrl in App._mainWindow.Containers_stkpnl.Children)
                     {
                         tileContainerCtrl.SetNavigatorRadioButton();
@@ -269,9 +269,9 @@ namespace MetroSidebar
         {
             if (currentIndex != index)
             {
-                foreach (RadioButton item in App._mainWindow.navigator_ctrl.Navigats_stkpnl.Children)
+                foreach (RadioButton item in App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children)
                 {
-                    if (App._mainWindow.navigator_ctrl.Navigats_stkpnl.Children.IndexOf(item) == index)
+                    if (App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children.IndexOf(item) == index)
                     {
                         item.IsChecked = true;
                     }

@@ -7,7 +7,7 @@ namespace MetroSidebar.Classes
     public class UIhelper
     {
         //Sets the background for main windows
-        public static void SetMainWindowBakground(Brush brush)
+        public static void SetMainWindowBackground(Brush brush)
         {
             App._mainWindow.Background_rect.Fill = brush;
 
@@ -25,7 +25,7 @@ namespace MetroSidebar.Classes
             catch { }
         }
 
-        public static void SetMainWindowBakgroundOpacity(double opacity)
+        public static void SetMainWindowBackgroundOpacity(double opacity)
         {
             if (opacity > 1)
                 opacity = opacity / 100;

@@ -24,7 +24,7 @@ namespace MetroSidebar.Classes
 
                         App._mainWindow.Dispatcher.Invoke(() =>
                             {
-                                if (UpdateManager._updateData.Version.Major > UpdateManager.CurrentVesion.Major)
+                                if (UpdateManager._updateData.Version.Major > UpdateManager.CurrentVersion.Major)
                                 {
                                     App._mainWindow.NewUpdate_txtblck.Text = "New version (" + UpdateManager._updateData.Version + ") is available!";
                                     App._mainWindow.Install_btn.Content = "Download now!";

@@ -14,7 +14,7 @@ namespace MetroSidebar.Controls
      
         private bool _loadWithAnim;
         public TileContainerCtrl _parentTileContainerCtrl;
-        public int _ArrangineIndex = 0;
+        public int _ArrangingIndex = 0;
 
         /// <summary>
         /// Each new instance takes the next number from App._movingTile's counter and stores it
@@ -22,8 +22,8 @@ namespace MetroSidebar.Controls
         /// </summary>
         public ArrangingCtrl(double width, double height,bool anim)
         {
-            _ArrangineIndex = App._movingTile._ArrangineCtrlIndex + 1;
-            App._movingTile._ArrangineCtrlIndex = _ArrangineIndex;
+            _ArrangingIndex = App._movingTile._ArrangingCtrlIndex + 1;
+            App._movingTile._ArrangingCtrlIndex = _ArrangingIndex;
             this._height = height;
             _width = width;
             _loadWithAnim = anim;

@@ -151,12 +151,12 @@ namespace MetroSidebar.Controls
             DoSelectSidebarColor();
             //check if we have 2 different colors
             var i = App._mainWindow.MainCharm_ctrl._SelectedTiles[0]._tile.Background;
-            bool diferentBkg = false;
+            bool differentBackground = false;
             foreach (TileCtrl tile in App._mainWindow.MainCharm_ctrl._SelectedTiles)
             {
-                if (tile._tile.Background != i) diferentBkg = true;
+                if (tile._tile.Background != i) differentBackground = true;
             }
-            if (!diferentBkg)
+            if (!differentBackground)
             {
                 DoSelectColor(i);
             }
@@ -171,12 +171,12 @@ namespace MetroSidebar.Controls
             // This is compared with == on stored values, so tiles only count as equal when their
             // opacities match exactly.
             var f = App._mainWindow.MainCharm_ctrl._SelectedTiles[0]._tile.Opacity;
-            bool diferent = false;
+            bool different = false;
             foreach (TileCtrl tile in App._mainWindow.MainCharm_ctrl._SelectedTiles)
             {
-                if (!(tile._tile.Opacity == f)) diferent = true;
+                if (!(tile._tile.Opacity == f)) different = true;
             }
-            if (!diferent)
+            if (!different)
             {
                 // Setting the slider raises TileOpacity_slider_ValueChanged when the value
                 // changes, and that writes the value back to every selected tile.
@@ -504,7 +504,7 @@ namespace MetroSidebar.Controls
 
         private void SidebarRDBTN_Checked(object sender, RoutedEventArgs e)
         {
-            UIhelper.SetMainWindowBakground(((RadioButton)sender).Background);
+            UIhelper.SetMainWindowBackground(((RadioButton)sender).Background);
             SettingsManager.Background = new BrushConverter().ConvertToInvariantString(((RadioButton)sender).Background);
         }
 
@@ -512,7 +512,7 @@ namespace MetroSidebar.Controls
         {
             // The slider value is inverted and scaled to 0 to 1, so a slider at 20 gives an
             // opacity of 0.8.
-            UIhelper.SetMainWindowBakgroundOpacity(System.Math.Abs(this.SidebarOpacity_slider.Value - 100) / 100);
+            UIhelper.SetMainWindowBackgroundOpacity(System.Math.Abs(this.SidebarOpacity_slider.Value - 100) / 100);
         }
 
         private void TileOpacity_slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

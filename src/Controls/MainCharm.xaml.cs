@@ -169,7 +169,7 @@ namespace MetroSidebar.Controls
             // Tag carries unique id, current content and path; an already open window for the same
             // tile is matched on Tag[0] and activated instead of shown again.
             Window window = _SelectedTiles[0]._tile.SettingsWindow;
-            object[] data = new object[] { _SelectedTiles[0]._tile.UniqueId, _SelectedTiles[0].ContentePresenter_cntpsntr.Content, _SelectedTiles[0]._tile.path };
+            object[] data = new object[] { _SelectedTiles[0]._tile.UniqueId, _SelectedTiles[0].ContentPresenter_cntpsntr.Content, _SelectedTiles[0]._tile.path };
             try
             {
                 window.Tag = data;

@@ -25,7 +25,7 @@ namespace MetroSidebar.Controls
         /// </summary>
         public Point startpos = new Point();
         public Point startposScreen = new Point();
-        public System.Windows.Size Dimention = new System.Windows.Size();
+        public System.Windows.Size Dimension = new System.Windows.Size();
         
 
         private DispatcherTimer dispatcherTimer = new DispatcherTimer(DispatcherPriority.Render);
@@ -36,7 +36,7 @@ namespace MetroSidebar.Controls
 
         public TileContainerCtrl _parentTileContainerCtrl;
         public TileCtrl NewTile;
-        public int _ArrangineCtrlIndex = 0;
+        public int _ArrangingCtrlIndex = 0;
 
         /// <summary>
         /// Each tick moves the window half the remaining distance, so it eases toward the cursor
@@ -65,7 +65,7 @@ namespace MetroSidebar.Controls
         /// Removes the placeholder ArrangingCtrl items; the list is built first because the
         /// children collection cannot change while it is enumerated.
         /// </summary>
-        public void ClearArrangineCTRLs(TileContainerCtrl tileContainer, bool animation)
+        public void ClearArrangingCtrls(TileContainerCtrl tileContainer, bool animation)
         {
             List<ArrangingCtrl> removelist = new List<ArrangingCtrl>();
             try
@@ -108,14 +108,14 @@ namespace MetroSidebar.Controls
                     foreach (var item in TilesLoader.CurrentTileContainer().Tile_stkpnl.Children)
                     {
                         if (item.GetType() == typeof(ArrangingCtrl))
-                            if (((ArrangingCtrl)item)._ArrangineIndex >= _ArrangineCtrlIndex)
+                            if (((ArrangingCtrl)item)._ArrangingIndex >= _ArrangingCtrlIndex)
                             {
-                                _ArrangineCtrlIndex = ((ArrangingCtrl)item)._ArrangineIndex;
+                                _ArrangingCtrlIndex = ((ArrangingCtrl)item)._ArrangingIndex;
                                 index = TilesLoader.CurrentTileContainer().Tile_stkpnl.Children.IndexOf((ArrangingCtrl)item);
                             }
                     }
                     // Reset so the next drag starts the highest-index search from zero.
-                    _ArrangineCtrlIndex = 0;
+                    _ArrangingCtrlIndex = 0;
                     _parentTileContainerCtrl.Tile_stkpnl.Children.Insert(index, NewTile);
                 }
                 catch

@@ -173,7 +173,7 @@ namespace MetroSidebar.Controls
                 }
                 try
                 {
-                    App._movingTile.ClearArrangineCTRLs(tileContainer, false);
+                    App._movingTile.ClearArrangingCtrls(tileContainer, false);
                 }
                 catch { }
                 // Empty pages are queued for removal, except page 0, which is always kept; removal
@@ -200,29 +200,29 @@ namespace MetroSidebar.Controls
         public void AddNavigator(RadioButton radiobutton)
         {
             ((Storyboard)Resources["RefreshAnim"]).Begin();
-            Navigats_stkpnl.Children.Add(radiobutton);
+            Navigators_stkpnl.Children.Add(radiobutton);
             RefreshTags();
         }
         public void RemoveNavigator(RadioButton radiobutton)
         {
             ((Storyboard)Resources["RefreshAnim"]).Begin();
-            Navigats_stkpnl.Children.Remove(radiobutton);
+            Navigators_stkpnl.Children.Remove(radiobutton);
             RefreshTags();
 
         }
         public void RefreshTags()
         {
-            foreach (RadioButton rd in Navigats_stkpnl.Children)
+            foreach (RadioButton rd in Navigators_stkpnl.Children)
             {
                 // Each button is wired once, on the first call that sees it; the index is read at
                 // event time, so it follows reordering.
                 if (!_wiredButtons.TryAdd(rd, null)) continue;
-                rd.Click += (_, _) => TilesLoader.MoveToContainer(Navigats_stkpnl.Children.IndexOf(rd));
+                rd.Click += (_, _) => TilesLoader.MoveToContainer(Navigators_stkpnl.Children.IndexOf(rd));
                 rd.MouseEnter += (_, _) =>
                 {
                     if (isEdit)
                     {
-                        jumpIndex = Navigats_stkpnl.Children.IndexOf(rd);
+                        jumpIndex = Navigators_stkpnl.Children.IndexOf(rd);
                         _JumperTimer.Start();
                     }
                 };
@@ -296,7 +296,7 @@ namespace MetroSidebar.Controls
                 // Scrolling down moves by the content left below the view, including 40 units of
                 // padding, capped at a quarter of window height plus 40. E.g. window 760: cap
                 // (760+40)/4 = 200.
-                scrollAmount = Math.Abs(App._mainWindow.ActualHeight - ((TilesLoader.CurrentTileContainer().Fliper_img.ActualHeight + TilesLoader.CurrentTileContainer().Tile_stkpnl.ActualHeight + 40)
+                scrollAmount = Math.Abs(App._mainWindow.ActualHeight - ((TilesLoader.CurrentTileContainer().Flipper_img.ActualHeight + TilesLoader.CurrentTileContainer().Tile_stkpnl.ActualHeight + 40)
                     - TilesLoader.CurrentTileContainer().MainScrollViewer_scrllvwr.VerticalOffset));
 
                 if (scrollAmount > ((App._mainWindow.ActualHeight + 40) / 4))
@@ -359,7 +359,7 @@ namespace MetroSidebar.Controls
         {
             TilesLoader.CurrentTileContainer().Freeze();
             // The rotate centre moves with the pressed state and is restored on release.
-            Rorate.CenterX = 34.5;
+            Rotate.CenterX = 34.5;
             _delayStopwatch.Reset();
             _delayStopwatch.Start();
             direction = TilesLoader.CurrentTileContainer().direction;
@@ -371,7 +371,7 @@ namespace MetroSidebar.Controls
         private void Scroll_btn_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             TilesLoader.CurrentTileContainer().DeFreeze();
-            Rorate.CenterX = 11.5;
+            Rotate.CenterX = 11.5;
             _delayStopwatch.Stop();
 
             isScrolling = false;

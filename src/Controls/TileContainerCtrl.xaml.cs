@@ -130,20 +130,20 @@ namespace MetroSidebar.Controls
 
                 if (bitmap != null)
                 {
-                    Fliper_img.Source = bitmap;
+                    Flipper_img.Source = bitmap;
                 }
             }
 
-            if (Fliper_img.Source != null)
+            if (Flipper_img.Source != null)
             {
-                Fliper_img.Visibility = System.Windows.Visibility.Visible;
+                Flipper_img.Visibility = System.Windows.Visibility.Visible;
                 Tile_stkpnl.Visibility = System.Windows.Visibility.Hidden;
             }
         }
 
         public void DeFreeze()
         {
-            Fliper_img.Visibility = System.Windows.Visibility.Hidden;
+            Flipper_img.Visibility = System.Windows.Visibility.Hidden;
             Tile_stkpnl.Visibility = System.Windows.Visibility.Visible;
         }
         
@@ -159,11 +159,11 @@ namespace MetroSidebar.Controls
 
             try
             {
-                foreach (RadioButton r in App._mainWindow.navigator_ctrl.Navigats_stkpnl.Children)
+                foreach (RadioButton r in App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children)
                 {
                     try
                     {
-                        if (App._mainWindow.navigator_ctrl.Navigats_stkpnl.Children.IndexOf(r) == index)
+                        if (App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children.IndexOf(r) == index)
                         {
                             App._mainWindow.navigator_ctrl.RemoveNavigator(r);
                             TilesLoader.SaveTilesProperties();

@@ -81,7 +81,7 @@ namespace MetroSidebar.Controls
         private void _LoadingTimer_Tick(object sender, EventArgs e)
         {
             this._LoadingTimer.Stop();
-            this.ContentePresenter_cntpsntr.Content = this._tile.MainControl;
+            this.ContentPresenter_cntpsntr.Content = this._tile.MainControl;
         }
 
         private void GetParentStackPanel()
@@ -229,8 +229,8 @@ namespace MetroSidebar.Controls
             this.SetTileProperties();
 
             object[] objArray1 = new object[] { this._tile.UniqueId, this._tile.MainControl, this._tile.path, this.Bkg_rect, this };
-            this.ContentePresenter_cntpsntr.Tag = objArray1;
-            this.scale.CenterX = this.ContentePresenter_cntpsntr.ActualWidth / 2.0;
+            this.ContentPresenter_cntpsntr.Tag = objArray1;
+            this.scale.CenterX = this.ContentPresenter_cntpsntr.ActualWidth / 2.0;
             this.scale.CenterY = base.ActualHeight / 2.0;
             if (!this._isMoving)
             {
@@ -335,10 +335,10 @@ namespace MetroSidebar.Controls
                 }
                 if (image != null)
                 {
-                    this.Fliper_img.Source = image;
+                    this.Flipper_img.Source = image;
                 }
             }
-            if (this.Fliper_img.Source != null)
+            if (this.Flipper_img.Source != null)
             {
                 ((Storyboard)base.Resources["FreezeAnim"]).Begin();
             }
@@ -411,9 +411,9 @@ namespace MetroSidebar.Controls
 
                 App._movingTile.Width = this.ActualWidth;
                 App._movingTile.Height = this.ActualHeight;
-                App._movingTile.Dimention = new Size(this.ActualWidth, this.ActualHeight);
+                App._movingTile.Dimension = new Size(this.ActualWidth, this.ActualHeight);
                 App._movingTile.NewTile = this;
-                App._movingTile._ArrangineCtrlIndex = 0;
+                App._movingTile._ArrangingCtrlIndex = 0;
                 if (_parentTileContainerCtrl.Tile_stkpnl.Children.IndexOf(this) >= 0)
                 {
                     App._movingTile.FirstIndex = _parentTileContainerCtrl.Tile_stkpnl.Children.IndexOf(this);
@@ -475,9 +475,9 @@ namespace MetroSidebar.Controls
                 if (pos != 0)
                 {
                     App._movingTile._parentTileContainerCtrl = _parentTileContainerCtrl;
-                    App._movingTile.ClearArrangineCTRLs(_parentTileContainerCtrl, true);
+                    App._movingTile.ClearArrangingCtrls(_parentTileContainerCtrl, true);
                     // Inserted after this tile because the pointer is in its lower half.
-                    _parentTileContainerCtrl.Tile_stkpnl.Children.Insert(this._parentTileContainerCtrl.Tile_stkpnl.Children.IndexOf(this) + 1, new ArrangingCtrl(App._movingTile.Dimention.Width, App._movingTile.Dimention.Height, true) { _parentTileContainerCtrl = _parentTileContainerCtrl });
+                    _parentTileContainerCtrl.Tile_stkpnl.Children.Insert(this._parentTileContainerCtrl.Tile_stkpnl.Children.IndexOf(this) + 1, new ArrangingCtrl(App._movingTile.Dimension.Width, App._movingTile.Dimension.Height, true) { _parentTileContainerCtrl = _parentTileContainerCtrl });
                     pos = 0;
                 }
             }
@@ -486,8 +486,8 @@ namespace MetroSidebar.Controls
                 if (pos != 1)
                 {
                     App._movingTile._parentTileContainerCtrl = _parentTileContainerCtrl;
-                    App._movingTile.ClearArrangineCTRLs(_parentTileContainerCtrl, true);
-                    _parentTileContainerCtrl.Tile_stkpnl.Children.Insert(this._parentTileContainerCtrl.Tile_stkpnl.Children.IndexOf(this), new ArrangingCtrl(App._movingTile.Dimention.Width, App._movingTile.Dimention.Height, true) { _parentTileContainerCtrl = _parentTileContainerCtrl });
+                    App._movingTile.ClearArrangingCtrls(_parentTileContainerCtrl, true);
+                    _parentTileContainerCtrl.Tile_stkpnl.Children.Insert(this._parentTileContainerCtrl.Tile_stkpnl.Children.IndexOf(this), new ArrangingCtrl(App._movingTile.Dimension.Width, App._movingTile.Dimension.Height, true) { _parentTileContainerCtrl = _parentTileContainerCtrl });
                     pos = 1;
                 }
             }

@@ -256,7 +256,7 @@ namespace MetroSidebar.Store
 
         public void InstallUpdate(string file)
         {
-            string targerPath =GeneralHelper.AppData_InstalledTilesFolder + _onlineTile.Id;
+            string targetPath =GeneralHelper.AppData_InstalledTilesFolder + _onlineTile.Id;
             Status_txtblck.Text = "Installing...";
             Cancel_btn.IsEnabled = false;
             new Thread(new ThreadStart(() =>
@@ -265,7 +265,7 @@ namespace MetroSidebar.Store
                     {
                         try
                         {
-                            System.IO.Compression.ZipFile.ExtractToDirectory(file, targerPath);
+                            System.IO.Compression.ZipFile.ExtractToDirectory(file, targetPath);
                         }
                         catch
                         {
@@ -274,7 +274,7 @@ namespace MetroSidebar.Store
                                 using (ZipArchive archive = System.IO.Compression.ZipFile.OpenRead(file))
                                 {
 
-                                    ZipFileSystem.ExtractToDirectory(archive, targerPath, true);
+                                    ZipFileSystem.ExtractToDirectory(archive, targetPath, true);
                                 }
                             }
                             catch (Exception ex)
@@ -286,7 +286,7 @@ namespace MetroSidebar.Store
 
                         Dispatcher.Invoke(new Action(() =>
                                   {
-                                      _StoreDownloads_ctrl._parentTilesBrowser.AddTile(targerPath, true);
+                                      _StoreDownloads_ctrl._parentTilesBrowser.AddTile(targetPath, true);
                                       _StoreDownloads_ctrl._parentTilesBrowser.Installed_rect.Visibility = Visibility.Visible;
                                       Remove();
 
@@ -294,12 +294,12 @@ namespace MetroSidebar.Store
                                           {
                                               if (App.GetTilesBrowser() == null)
                                               {
-                                                  TilesBrowser tilesBrowser = new TilesBrowser(targerPath);
+                                                  TilesBrowser tilesBrowser = new TilesBrowser(targetPath);
                                                   tilesBrowser.Show();
                                               }
                                               else
                                               {
-                                                  App.GetTilesBrowser().SelectTile(targerPath);
+                                                  App.GetTilesBrowser().SelectTile(targetPath);
                                                   App.GetTilesBrowser().Activate();
                                               }
                                           }
@@ -380,7 +380,7 @@ namespace MetroSidebar.Store
 
             if(this._onlineTile == _StoreDownloads_ctrl._parentTilesBrowser.StoreBrowser_ctrl.Overview_ctrl._onlineTile)
             {
-                _StoreDownloads_ctrl._parentTilesBrowser.StoreBrowser_ctrl.Overview_ctrl.GetInnfo();
+                _StoreDownloads_ctrl._parentTilesBrowser.StoreBrowser_ctrl.Overview_ctrl.GetInfo();
             }
         }
 

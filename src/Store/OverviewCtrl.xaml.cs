@@ -22,7 +22,7 @@ namespace MetroSidebar.Store
     {
         public OnlineTile _onlineTile;
         /// <summary>
-        /// Must be set before Show, because Show, Hide, IsInstalled and GetInnfo all dereference
+        /// Must be set before Show, because Show, Hide, IsInstalled and GetInfo all dereference
         /// it.
         /// </summary>
         public StoreBrowser _storeBrowserParent;
@@ -34,7 +34,7 @@ namespace MetroSidebar.Store
         }
 
         /// <summary>
-        /// Order matters here. _onlineTile is set before GetInnfo reads its Id. PreShowAnim parks
+        /// Order matters here. _onlineTile is set before GetInfo reads its Id. PreShowAnim parks
         /// Main_grd at opacity 0 and shifted 40 to the right, so ShowAnim can slide it in once the
         /// details arrive. The paging buttons stay disabled until a thumb is checked.
         /// </summary>
@@ -43,14 +43,14 @@ namespace MetroSidebar.Store
             this.Visibility = Visibility.Visible;
             _onlineTile = onlineTile;
             Installed_rect.Visibility = System.Windows.Visibility.Hidden;
-            InstallPregress_rect.Visibility = System.Windows.Visibility.Hidden;
+            InstallProgress_rect.Visibility = System.Windows.Visibility.Hidden;
             ((Storyboard)_storeBrowserParent.Resources["HideContainer"]).Begin();
             ((Storyboard)this.Resources["PreShowAnim"]).Begin();
             rating_ctrl.Editable = true;
             rating_ctrl._voted = false;
             GalleryPrev_btn.IsEnabled = false;
             GalleryNext_btn.IsEnabled = false;
-            GetInnfo();
+            GetInfo();
         }
 
               public void Hide()
@@ -102,7 +102,7 @@ namespace MetroSidebar.Store
                                         button.Content = image;
                                         // Only the first thumb is auto-checked, and only while no
                                         // thumb has been checked since Show. This callback runs on
-                                        // the UI thread after GetInnfo's loop has attached the
+                                        // the UI thread after GetInfo's loop has attached the
                                         // Checked handler, so checking it loads the large preview.
                                         if (Previews_stkpnl.Children.IndexOf(button) == 0 && _jumpToFirstThumb)
                                         {
@@ -351,9 +351,9 @@ namespace MetroSidebar.Store
          /// A matching entry in the downloads list overrides the installed state with the
          /// installing overlay.
          /// </summary>
-         public void GetInnfo()
+         public void GetInfo()
         {
-            InstallPregress_rect.Visibility = System.Windows.Visibility.Collapsed;
+            InstallProgress_rect.Visibility = System.Windows.Visibility.Collapsed;
 
             if (IsInstalled())
             {
@@ -371,7 +371,7 @@ namespace MetroSidebar.Store
                 if (ctrl._onlineTile.Id == _onlineTile.Id)
                 {
                     Install_btn.IsEnabled = false;
-                    InstallPregress_rect.Visibility = System.Windows.Visibility.Visible;
+                    InstallProgress_rect.Visibility = System.Windows.Visibility.Visible;
                 }
             }
 
@@ -486,7 +486,7 @@ namespace MetroSidebar.Store
                         }
                         try
                         {
-                            CategoryText_txtblck.Text = Helprs.CategoryToText(Convert.ToInt32(_infos.category));
+                            CategoryText_txtblck.Text = Helpers.CategoryToText(Convert.ToInt32(_infos.category));
                         }
                         catch
                         {
@@ -611,7 +611,7 @@ namespace MetroSidebar.Store
                     }
 
          /// <summary>
-         /// The newest GetInnfo's request, set before its thread starts.
+         /// The newest GetInfo's request, set before its thread starts.
          /// </summary>
          string _currentUrl = "";
          /// <summary>
@@ -644,10 +644,10 @@ namespace MetroSidebar.Store
 
         private void Install_btn_Click(object sender, RoutedEventArgs e)
         {
-            // Updated before AddItem so the overlay shows at once; GetInnfo finds the entry in the
+            // Updated before AddItem so the overlay shows at once; GetInfo finds the entry in the
             // downloads list on the next Show.
             Install_btn.IsEnabled = false;
-            InstallPregress_rect.Visibility = System.Windows.Visibility.Visible;
+            InstallProgress_rect.Visibility = System.Windows.Visibility.Visible;
             _storeBrowserParent._parentTilesBrowser.StoreDownloads_ctrl.AddItem(_onlineTile);
         }
 

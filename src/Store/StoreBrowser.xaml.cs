@@ -71,17 +71,17 @@ namespace MetroSidebar.Store
         public void Search(string key)
         {
 
-            (Resources["HidePregressViewAnim"] as Storyboard).Stop();
+            (Resources["HideProgressViewAnim"] as Storyboard).Stop();
             _lastSearchKey = key;
             _isSearching = true;
             if (page == 0)
             {
-                (Resources["ShowPregressViewAnim"] as Storyboard).Begin();
+                (Resources["ShowProgressViewAnim"] as Storyboard).Begin();
                 LoadingProgress_ctrl.Visibility = Visibility.Visible;
             }
             else
             {
-                (Resources["HidePregressViewAnim"] as Storyboard).Begin();
+                (Resources["HideProgressViewAnim"] as Storyboard).Begin();
                 TilesProgress_ctrl.Visibility = Visibility.Visible;
             }
             // The request is fixed here, on the UI thread; _currentUrl names the newest one, and the
@@ -185,8 +185,8 @@ namespace MetroSidebar.Store
                         {
                             NoResult_txtblck.Visibility = System.Windows.Visibility.Hidden;
                         }
-                        (Resources["ShowPregressViewAnim"] as Storyboard).Stop();
-                        (Resources["HidePregressViewAnim"] as Storyboard).Begin();
+                        (Resources["ShowProgressViewAnim"] as Storyboard).Stop();
+                        (Resources["HideProgressViewAnim"] as Storyboard).Begin();
                         LoadingProgress_ctrl.Visibility = System.Windows.Visibility.Hidden;
                         _isSearching = false;
                         if (page != 0)
@@ -202,8 +202,8 @@ namespace MetroSidebar.Store
                     this.Dispatcher.Invoke((Action)delegate()
                     {
                         if (url != _currentUrl) return;
-                        (Resources["ShowPregressViewAnim"] as Storyboard).Stop();
-                        (Resources["HidePregressViewAnim"] as Storyboard).Begin();
+                        (Resources["ShowProgressViewAnim"] as Storyboard).Stop();
+                        (Resources["HideProgressViewAnim"] as Storyboard).Begin();
                         LoadingProgress_ctrl.Visibility = Visibility.Hidden;
                         TilesProgress_ctrl.Visibility = Visibility.Hidden;
                         _isSearching = false;

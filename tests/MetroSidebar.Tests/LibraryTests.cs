@@ -96,7 +96,7 @@ namespace MetroSidebar.Tests
         [Fact]
         public void UpdateCheckComparesTheServedVersion()
         {
-            Version current = UpdateManager.CurrentVesion;
+            Version current = UpdateManager.CurrentVersion;
             Version newer = new Version(current.Major, current.Minor + 1, 0, 0);
 
             using (LocalServer server = new LocalServer(r => "<update version=\"" + newer + "\" dynamic=\"true\"><info>Faster</info><info>Store search</info></update>"))

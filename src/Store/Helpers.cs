@@ -1,6 +1,6 @@
 namespace MetroSidebar.Store
 {
-   public class Helprs
+   public class Helpers
     {
         /// <summary>
         /// Maps a category number to its display name. Only 1 to 18 have names of their own; zero,
