@@ -30,54 +30,50 @@ namespace MetroSidebar {
 		public void VisitEmail() {
 			// Process.Start runs on a background thread, so a slow shell handler does not hold up
 			// the UI, and any failure is swallowed.
-			new Thread((ThreadStart)(() => {
+			new Thread(() => {
 				try {
 					Process.Start(new ProcessStartInfo("mailto:contact@widgetpanel.example") { UseShellExecute = true });
 				} catch { }
-			})) { IsBackground = true }.Start();
+			}) { IsBackground = true }.Start();
 		}
 
 		//Visit Facebook
 		public void VisitFacebook() {
-			new Thread((ThreadStart)(() => {
+			new Thread(() => {
 				try {
 					Process.Start(new ProcessStartInfo("http://www.facebook.com/widgetpanel") { UseShellExecute = true });
 				} catch { }
-			})) { IsBackground = true }.Start();
+			}) { IsBackground = true }.Start();
 		}
 
 		//Visit Website
 		public void VisitWebsite() {
-			new Thread((ThreadStart)(() => {
+			new Thread(() => {
 				try {
 					Process.Start(new ProcessStartInfo("http://widgetpanel.example") { UseShellExecute = true });
 				} catch { }
-			})) { IsBackground = true }.Start();
+			}) { IsBackground = true }.Start();
 		}
 
 		//Visit Paypal
 		public void VisitPaypal() {
-			new Thread((ThreadStart)(() => {
+			new Thread(() => {
 				try {
 					Process.Start(new ProcessStartInfo("https://www.paypal.com/cgi-bin/webscr?cmd=_donations&business=contact%40widgetpanel%2eexample&item_name=Metro%20Sidebar&no_shipping=0&tax=0&currency_code=USD&lc=US&bn=PP%2dDonationsBF&charset=UTF%2d8") { UseShellExecute = true });
 				} catch { }
-			})) { IsBackground = true }.Start();
+			}) { IsBackground = true }.Start();
 		}
 
 		//Mouse Enter
 		private void LinkButtons_MouseEnter(object sender, MouseEventArgs e) {
 			// The image's visual parent is the Border around it; the hover tint goes on that
 			// border, not on the image.
-			DependencyObject Border = VisualTreeHelper.GetParent((Image)sender);
-
-			((Border)Border).BorderBrush = (Brush)new BrushConverter().ConvertFromInvariantString("#FFCFDCF0");
+			((Border)VisualTreeHelper.GetParent((Image)sender)).BorderBrush = (Brush)new BrushConverter().ConvertFromInvariantString("#FFCFDCF0");
 		}
 
 		//Mouse Leave
 		private void LinkButtons_MouseLeave(object sender, MouseEventArgs e) {
-			DependencyObject Border = VisualTreeHelper.GetParent((Image)sender);
-
-			((Border)Border).BorderBrush = (Brush)new BrushConverter().ConvertFromInvariantString("#FFF");
+			((Border)VisualTreeHelper.GetParent((Image)sender)).BorderBrush = (Brush)new BrushConverter().ConvertFromInvariantString("#FFF");
 		}
 
 		//Mouse Down

@@ -5,7 +5,6 @@ using System.Windows;
 using MetroSidebarLib.Utilities.Microsoft.Shell;
 using MetroSidebarLib;
 using System.Threading;
-using System.Diagnostics;
 using MetroSidebar.Classes;
 using MetroSidebar.Controls;
 using MetroSidebar.WindowView;
@@ -39,9 +38,6 @@ namespace MetroSidebar
             System.Windows.Forms.Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
-            // Allow only one mains side win instance
-            Process[] arrProcess = Process.GetProcesses();
-            Process process = Process.GetCurrentProcess();
             string[] arrArguments = Environment.GetCommandLineArgs();
 
 

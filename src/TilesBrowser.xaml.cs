@@ -92,8 +92,7 @@ namespace MetroSidebar
 
         public void RefreshRightSide()
         {
-            Storyboard RightSideAnim = ((Storyboard)this.Resources["RightSideAnim"]);
-            RightSideAnim.Begin();
+            ((Storyboard)this.Resources["RightSideAnim"]).Begin();
         }
 
         /// <summary>
@@ -184,11 +183,9 @@ namespace MetroSidebar
 
             BottomBar_ctrl._parentStoreBrowser = this;
 
-            Storyboard LoadingAnim = ((Storyboard)this.Resources["LoadingAnim"]);
-            LoadingAnim.Begin();
+            ((Storyboard)this.Resources["LoadingAnim"]).Begin();
 
-            Storyboard LoadingTrans = ((Storyboard)this.Resources["LoadingTrans"]);
-            LoadingTrans.Begin();
+            ((Storyboard)this.Resources["LoadingTrans"]).Begin();
 
             LoadSettings();
             
@@ -285,8 +282,7 @@ namespace MetroSidebar
                     Tiles_Loader.Visibility = Visibility.Collapsed;
                     SelectTile(_targetTilePath);
 
-                    Storyboard LoadingTrans = ((Storyboard)this.Resources["LoadingTrans"]);
-                    LoadingTrans.Stop();
+                    ((Storyboard)this.Resources["LoadingTrans"]).Stop();
                 }
                 catch { }
             });
@@ -335,7 +331,7 @@ namespace MetroSidebar
                     // The last path segment is the folder name; a numeric name becomes the
                     // UniqueId. Any parse failure falls back to "0", which the rest of this window
                     // treats as a built-in tile.
-                    tile.UniqueId = Convert.ToInt64(splitted[splitted.LongLength - 1].ToString()).ToString();
+                    tile.UniqueId = Convert.ToInt64(splitted[splitted.LongLength - 1]).ToString();
                 }
                 catch
                 {

@@ -109,10 +109,8 @@ namespace MetroSidebar
             List<TileContainerCtrl> tileContainerCtrls = new List<TileContainerCtrl>();
             int TempRoomIndex = 0;
 
-            foreach (Tile item in tiles)
+            foreach (Tile tile in tiles)
             {
-                Tile tile = item;
-
                 TempRoomIndex = Math.Max(TempRoomIndex, tile.Container);
             }
 

@@ -15,10 +15,9 @@ namespace MetroSidebar.Classes
         public static bool IsDesktopActive()
         {
             bool ret = false;
-            int hWnd = 0;
             StringBuilder classname = new StringBuilder(256);
 
-            hWnd = GetForegroundWindow();
+            int hWnd = GetForegroundWindow();
             if (GetClassName(hWnd, classname, 256) > 0)
             {
                 string cname = classname.ToString();

@@ -19,8 +19,7 @@ namespace MetroSidebar.Classes
         {
             App._mainWindow.viewport3D.Children.Clear();
 
-            ImageSource imgSource = img;
-            ImageBrush imgBrush = new ImageBrush(imgSource);
+            ImageBrush imgBrush = new ImageBrush(img);
 
             MeshGeometry3D mesh = new MeshGeometry3D();
             double width = size.Width / 2;
@@ -67,20 +66,14 @@ namespace MetroSidebar.Classes
         {
             // Calculate the camera's distance from the page:
             double width = size.Width / 2;
-            double height = size.Height / 2;
 
             // Distance at which a 45 degree field of view (22.5 each side) spans the half-width
             // exactly, e.g. width 280 gives 140 / tan(22.5) ≈ 338.
-            double distanceX = width / Math.Tan(degToRad(22.5));
-            double distanceY = height / Math.Tan(degToRad(22.5));
             double distance = width / Math.Tan(degToRad(22.5));
             // Position the camera:
             App._mainWindow.cam3D.Position = new Point3D(16, 0, distance);
             // LookDirection defaults to pointing straight
             // ahead (0,0,-1), so don't bother to set it.
-            // Calculate the view frustum's height and width:
-            double frustumHeight = height * Math.Tan(degToRad(22.5));
-            double frustumWidth = width * Math.Tan(degToRad(22.5));
             App._mainWindow.viewport3D.Width = size.Width;
             App._mainWindow.viewport3D.Height = size.Height;
         }

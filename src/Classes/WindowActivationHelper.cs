@@ -69,11 +69,8 @@ namespace MetroSidebar.Classes
 
             _isAnimating = true; //Set animating flag value
 
-            bool isShower = false;
-
             if (showShower)
             {
-                isShower = true;
                 App._showerWindow.ShowShower(true);
             }
 
@@ -99,7 +96,7 @@ namespace MetroSidebar.Classes
 
             new System.Threading.Thread(() =>
                 {
-                    if (isShower) { System.Threading.Thread.Sleep(270); };
+                    if (showShower) { System.Threading.Thread.Sleep(270); };
 
                     App._mainWindow.Dispatcher.Invoke(() =>
                     {

@@ -49,15 +49,13 @@ namespace MetroSidebar.Controls
         {
             if (_loadWithAnim)
             {
-                Storyboard storyboard = (Storyboard)base.Resources[("LoadingAnim")];
-                storyboard.Begin();
+                ((Storyboard)base.Resources["LoadingAnim"]).Begin();
             }
         }
 
         public void Unload()
         {
-            Storyboard storyboard = (Storyboard)base.Resources[("UnLoadingAnim")];
-            storyboard.Begin();
+            ((Storyboard)base.Resources["UnLoadingAnim"]).Begin();
         }
 
         /// <summary>

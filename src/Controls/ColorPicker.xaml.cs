@@ -219,8 +219,8 @@ namespace MetroSidebar.Controls
             try
             {
                 //select the main color
-                double _MainPosition = System.Math.Abs((Array.IndexOf(colors, brush.ToLower()) / 12));
-                ((RadioButton)(this.MainItems_stkpnl.Children[(int)_MainPosition])).IsChecked = true;
+                int mainPosition = System.Math.Abs(Array.IndexOf(colors, brush.ToLower()) / 12);
+                ((RadioButton)(this.MainItems_stkpnl.Children[mainPosition])).IsChecked = true;
             }
             catch
             {

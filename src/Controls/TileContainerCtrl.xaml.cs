@@ -121,7 +121,6 @@ namespace MetroSidebar.Controls
             {
                 try
                 {
-                    bitmap = null;
                     bitmap = CaptureElement.SaveStackPanel(Tile_stkpnl, 96);
                 }
                 catch

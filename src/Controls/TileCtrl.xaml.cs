@@ -89,7 +89,7 @@ namespace MetroSidebar.Controls
             // Walks a fixed chain of nine visual parents up to the owning TileContainerCtrl; any
             // change to the container or scroll viewer templates makes one of these casts throw.
             DependencyObject parent = VisualTreeHelper.GetParent((Border)VisualTreeHelper.GetParent((ContentPresenter)VisualTreeHelper.GetParent((Grid)VisualTreeHelper.GetParent((ScrollViewer)VisualTreeHelper.GetParent((Grid)VisualTreeHelper.GetParent((ScrollContentPresenter)VisualTreeHelper.GetParent((Grid)VisualTreeHelper.GetParent((StackPanel)VisualTreeHelper.GetParent(this)))))))));
-            this._parentTileContainerCtrl = (TileContainerCtrl)((TileContainerCtrl)parent);
+            this._parentTileContainerCtrl = (TileContainerCtrl)parent;
         }
 
         private void UserControl_MouseEnter_1(object sender, MouseEventArgs e)
@@ -142,7 +142,7 @@ namespace MetroSidebar.Controls
             double Height = tileCtrl._tile.Height;
             foreach (TileCtrl tileCtrl2 in tileContainerCtrl.Tile_stkpnl.Children)
             {
-                Height += (double)tileCtrl2._tile.Height;
+                Height += tileCtrl2._tile.Height;
             }
             if (Height >= App._mainWindow.ActualHeight - App._mainWindow.navigator_ctrl.ActualHeight)
             {
@@ -193,7 +193,7 @@ namespace MetroSidebar.Controls
         private void SetTileProperties()
         {
             this.GetBackground();
-            this.Main_grd.Margin = new Thickness(0.0, 0.0, 0.0, (double)SettingsManager.TileSpace);
+            this.Main_grd.Margin = new Thickness(0.0, 0.0, 0.0, SettingsManager.TileSpace);
             if (this._tile.Separator)
             {
                 this.Separator_brdr.Visibility = Visibility.Visible;
@@ -204,7 +204,7 @@ namespace MetroSidebar.Controls
                 this.Separator_brdr.Visibility = Visibility.Collapsed;
                 this.Gradient_rect.Visibility = Visibility.Collapsed;
             }
-            this.Main_grd.MinHeight = (double)this._tile.Height;
+            this.Main_grd.MinHeight = this._tile.Height;
         }
 
         private void UserControl_Loaded_1(object sender, RoutedEventArgs e)
@@ -218,7 +218,7 @@ namespace MetroSidebar.Controls
             {
                 // At startup each tile waits longer the lower it sits, e.g. index 2 loads content
                 // after 2*500+800 = 1800 ms, so tiles fill in top to bottom.
-                this._LoadingTimer.Interval = TimeSpan.FromMilliseconds((double)(index * 500 + 800));
+                this._LoadingTimer.Interval = TimeSpan.FromMilliseconds(index * 500 + 800);
             }
             else
             {
@@ -228,8 +228,7 @@ namespace MetroSidebar.Controls
 
             this.SetTileProperties();
 
-            object[] objArray1 = new object[] { this._tile.UniqueId, this._tile.MainControl, this._tile.path, this.Bkg_rect, this };
-            this.ContentPresenter_cntpsntr.Tag = objArray1;
+            this.ContentPresenter_cntpsntr.Tag = new object[] { this._tile.UniqueId, this._tile.MainControl, this._tile.path, this.Bkg_rect, this };
             this.scale.CenterX = this.ContentPresenter_cntpsntr.ActualWidth / 2.0;
             this.scale.CenterY = base.ActualHeight / 2.0;
             if (!this._isMoving)
@@ -249,7 +248,7 @@ namespace MetroSidebar.Controls
             Storyboard resource = (Storyboard)base.Resources["LoadingAnim"];
             // Staggers the grow animation by 100 ms per position, e.g. index 3 starts after 300
             // ms.
-            resource.BeginTime = new TimeSpan?(TimeSpan.FromMilliseconds((double)(100 * num)));
+            resource.BeginTime = TimeSpan.FromMilliseconds(100 * num);
             resource.Begin();
         }
 
@@ -268,7 +267,7 @@ namespace MetroSidebar.Controls
                     return TimeSpan.FromMilliseconds(0.0);
                 }
                 int index = this._parentTileContainerCtrl.Tile_stkpnl.Children.IndexOf(this);
-                return TimeSpan.FromMilliseconds((double)(180 * index + 350));
+                return TimeSpan.FromMilliseconds(180 * index + 350);
             }
         }
 
@@ -327,7 +326,6 @@ namespace MetroSidebar.Controls
             {
                 try
                 {
-                    image = null;
                     image = CaptureElement.SaveGrid(this.Content_grd, 96);
                 }
                 catch

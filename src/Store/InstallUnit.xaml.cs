@@ -148,7 +148,7 @@ namespace MetroSidebar.Store
                             dataLength = (int)response.ContentLength;
 
                             MemoryStream writeStream = new MemoryStream();
-                            while ((bytesRead = (int)stream.Read(downBuffer, 0, downBuffer.Length)) > 0)
+                            while ((bytesRead = stream.Read(downBuffer, 0, downBuffer.Length)) > 0)
                             {
                                 writeStream.Write(downBuffer, 0, bytesRead);
 

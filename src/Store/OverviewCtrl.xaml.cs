@@ -389,18 +389,17 @@ namespace MetroSidebar.Store
             {
                 try
                 {
-                    XDocument xmlResultDoc = new XDocument();
                     var webresult = WebXmlHelper.GetXml(url, true);
                     // WebXmlHelper answers "" on any failure: that goes to the catch below.
                     if (string.IsNullOrEmpty(webresult))
                         throw new System.Net.WebException("No reply from " + url);
                     // The reply counts only if it contains the newest request URL, which is
                     // stripped before parsing. Otherwise the thread ends without touching the view.
-                    if (!webresult.ToString().Contains(_currentUrl))
+                    if (!webresult.Contains(_currentUrl))
                     {
                         return;
                     }
-                    xmlResultDoc = XDocument.Parse(webresult.Replace(url, ""));
+                    XDocument xmlResultDoc = XDocument.Parse(webresult.Replace(url, ""));
                     if (!xmlResultDoc.ToString().Contains("<tiles"))
                     {
 

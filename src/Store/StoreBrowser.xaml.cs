@@ -92,23 +92,22 @@ namespace MetroSidebar.Store
             {
                 try
                 {
-                    XDocument doc = new XDocument();
                     var rawDoc =WebXmlHelper.GetXml(url, true);
                     // WebXmlHelper answers "" on any failure: that goes to the catch below.
                     if (string.IsNullOrEmpty(rawDoc))
                         throw new System.Net.WebException("No reply from " + url);
                     // The reply echoes its request URL; one that is not the newest search's is
                     // dropped, and the newer search ends the loading.
-                    if (!rawDoc.ToString().Contains(_currentUrl))
+                    if (!rawDoc.Contains(_currentUrl))
                     {
                         return;
                     }
                     // The echoed URL is removed before parsing, so the remaining text must be
                     // well-formed XML or the parse throws into the catch below.
-                    doc = XDocument.Parse(rawDoc.Replace(url, ""));
+                    XDocument doc = XDocument.Parse(rawDoc.Replace(url, ""));
                     if (doc.ToString().Contains("<end")&&page>0)
                     {
-                        this.Dispatcher.Invoke((Action)delegate()
+                        this.Dispatcher.Invoke(delegate()
                         {
                         });
                     }
@@ -116,7 +115,7 @@ namespace MetroSidebar.Store
                     // and the method then carries on and finishes the normal path as well.
                     if (!doc.ToString().Contains("<tiles"))
                     {
-                        this.Dispatcher.Invoke((Action)delegate()
+                        this.Dispatcher.Invoke(delegate()
                         {
                             if (url != _currentUrl) return;
                             ConnectionProb_ctrl.Show();
@@ -139,7 +138,7 @@ namespace MetroSidebar.Store
                     // Page 0 replaces the whole list; later pages append to what is already shown.
                     if (page == 0)
                     {
-                        TilesContainer_wrppnl.Dispatcher.Invoke((Action)delegate()
+                        TilesContainer_wrppnl.Dispatcher.Invoke(delegate()
                         {
                             if (url != _currentUrl) return;
                             TilesContainer_wrppnl.Children.Clear();
@@ -149,7 +148,7 @@ namespace MetroSidebar.Store
                     {
                         // Each tile is created on the UI thread because StoreTile is a control;
                         // one Invoke per tile keeps the worker thread doing the parsing.
-                        this.Dispatcher.Invoke((Action)delegate()
+                        this.Dispatcher.Invoke(delegate()
                         {
                             if (url != _currentUrl) return;
                             // onlineTile is captured by the click handler below, so each tile opens
@@ -174,7 +173,7 @@ namespace MetroSidebar.Store
                     // _isSearching is cleared only here, after the tiles are in the panel, so
                     // SetScrollLoad sees the new panel width and cannot request the same page
                     // twice.
-                    this.Dispatcher.Invoke((Action)delegate()
+                    this.Dispatcher.Invoke(delegate()
                     {
                         if (url != _currentUrl) return;
                         if (TilesContainer_wrppnl.Children.Count == 0)
@@ -199,7 +198,7 @@ namespace MetroSidebar.Store
                 }
                 catch
                 {
-                    this.Dispatcher.Invoke((Action)delegate()
+                    this.Dispatcher.Invoke(delegate()
                     {
                         if (url != _currentUrl) return;
                         (Resources["ShowProgressViewAnim"] as Storyboard).Stop();
