@@ -183,9 +183,9 @@ namespace MetroSidebar
             _positionTimer.Interval = TimeSpan.FromMilliseconds(200);
             _positionTimer.Tick += delegate
             {
-                // Flags 0x0010 | 0x0001 | 0x0002 keep the shadow's position, size and activation
-                // and only place it directly behind the main window in Z order.
-                NativeFCT.SetWindowPos(new WindowInteropHelper(App._shadowW).Handle, App._mainWindow._handle, 0, 0, 0, 0, 0x0010 | 0x0001 | 0x0002);
+                // The flags keep the shadow's position, size and activation and only place it
+                // directly behind the main window in Z order.
+                NativeFCT.SetWindowPos(new WindowInteropHelper(App._shadowW).Handle, App._mainWindow._handle, 0, 0, 0, 0, (uint)(NativeFCT.SetWindowPosFlags.SWP_NOACTIVATE | NativeFCT.SetWindowPosFlags.SWP_NOSIZE | NativeFCT.SetWindowPosFlags.SWP_NOMOVE));
                 try
                 {
                     SetWindowPos(GetMonitor());
