@@ -108,14 +108,14 @@ namespace MetroSidebar.Controls
             switch (color)
             {
                 case "Blue":
-                    return "/MetroSidebar;component/Images/4514.png";
+                    return "/MetroSidebar;component/Images/ProgressRingBlue.png";
                 case "White":
-                    return "/MetroSidebar;component/Images/4515.png";
+                    return "/MetroSidebar;component/Images/ProgressRingWhite.png";
                 case "Black":
-                    return "/MetroSidebar;component/Images/4516.png";
+                    return "/MetroSidebar;component/Images/ProgressRingBlack.png";
                 // Any unrecognised name falls back to the same image as "Blue".
                 default:
-                    return "/MetroSidebar;component/Images/4514.png";
+                    return "/MetroSidebar;component/Images/ProgressRingBlue.png";
             }
         }
 
