@@ -135,8 +135,8 @@ namespace MetroSidebar
 
                 foreach (var item in InstalledTiles_stkpnl.Children)
                 {
-                    var b = (RadioButton)(item);
-                    b.IsChecked = false;
+                    var button = (RadioButton)(item);
+                    button.IsChecked = false;
                 }
             }
             else
@@ -144,8 +144,8 @@ namespace MetroSidebar
                 Uninstall_btn.Visibility = Visibility.Visible;
                 foreach (var item in Tiles_stkpnl.Children)
                 {
-                    var b = (RadioButton)(item);
-                    b.IsChecked = false;
+                    var button = (RadioButton)(item);
+                    button.IsChecked = false;
                 }
             }
 
@@ -200,25 +200,25 @@ namespace MetroSidebar
         {
             foreach (var item in Tiles_stkpnl.Children)
             {
-                var a = (RadioButton)(item);
+                var button = (RadioButton)(item);
 
-                if (a.IsChecked == true)
+                if (button.IsChecked == true)
                 {
                     // Each add gets a new UniqueId so the same tile can be added more than once.
                     // It is a random number followed by the current millisecond as text, for
                     // example 4821 and 37 give "482137".
-                    var tile = new MetroSidebarLib.TileManager.Tile { path = ((MetroSidebarLib.TileManager.Tile)a.Tag).path, UniqueId = new Random().Next(0, 100000000) + DateTime.Now.Millisecond.ToString() };
+                    var tile = new MetroSidebarLib.TileManager.Tile { path = ((MetroSidebarLib.TileManager.Tile)button.Tag).path, UniqueId = new Random().Next(0, 100000000) + DateTime.Now.Millisecond.ToString() };
                     TilesLoader.AddTile(tile);
                 }
             }
 
             foreach (var item in InstalledTiles_stkpnl.Children)
             {
-                var a = (RadioButton)(item);
+                var button = (RadioButton)(item);
 
-                if (a.IsChecked == true)
+                if (button.IsChecked == true)
                 {
-                    var tile = new MetroSidebarLib.TileManager.Tile { path = ((MetroSidebarLib.TileManager.Tile)a.Tag).path, UniqueId = new Random().Next(0, 100000000) + DateTime.Now.Millisecond.ToString() };
+                    var tile = new MetroSidebarLib.TileManager.Tile { path = ((MetroSidebarLib.TileManager.Tile)button.Tag).path, UniqueId = new Random().Next(0, 100000000) + DateTime.Now.Millisecond.ToString() };
                     TilesLoader.AddTile(tile);
                 }
             }
@@ -386,22 +386,22 @@ namespace MetroSidebar
         {
             foreach (var item in InstalledTiles_stkpnl.Children)
             {
-                var a = (RadioButton)(item);
+                var button = (RadioButton)(item);
 
-                if (a.IsChecked == true)
+                if (button.IsChecked == true)
                 {
-                    if(TilesLoader.UninstallTile((MetroSidebarLib.TileManager.Tile)a.Tag))
+                    if(TilesLoader.UninstallTile((MetroSidebarLib.TileManager.Tile)button.Tag))
                     {
                         AutoMeasurement.Client.TrackEvent("Uninstalled", "Tile", "Uninstalled Tile");
-                        // a is removed before IndexOf runs, so IndexOf returns -1 and the index is
-                        // 0; the first remaining installed tile gets checked. With no installed
-                        // tiles left, the fallback checks the first built-in tile and scrolls to
-                        // the top.
-                        this.InstalledTiles_stkpnl.Children.Remove(a);
+                        // button is removed before IndexOf runs, so IndexOf returns -1 and the
+                        // index is 0; the first remaining installed tile gets checked. With no
+                        // installed tiles left, the fallback checks the first built-in tile and
+                        // scrolls to the top.
+                        this.InstalledTiles_stkpnl.Children.Remove(button);
 
                         try
                         {
-                            ((RadioButton)this.InstalledTiles_stkpnl.Children[this.InstalledTiles_stkpnl.Children.IndexOf(a) + 1]).IsChecked = true;
+                            ((RadioButton)this.InstalledTiles_stkpnl.Children[this.InstalledTiles_stkpnl.Children.IndexOf(button) + 1]).IsChecked = true;
                         }
                         catch
                         {
@@ -415,7 +415,7 @@ namespace MetroSidebar
                     }
                     else
                     {
-                        ShowError("Can't uninstall " + ((MetroSidebarLib.TileManager.Tile)a.Tag).Name, "Tile is being in use.");
+                        ShowError("Can't uninstall " + ((MetroSidebarLib.TileManager.Tile)button.Tag).Name, "Tile is being in use.");
                     }
 
                     break;

@@ -150,15 +150,15 @@ namespace MetroSidebar.Controls
         {
             DoSelectSidebarColor();
             //check if we have 2 different colors
-            var i = App._mainWindow.MainCharm_ctrl._SelectedTiles[0]._tile.Background;
+            var firstBackground = App._mainWindow.MainCharm_ctrl._SelectedTiles[0]._tile.Background;
             bool differentBackground = false;
             foreach (TileCtrl tile in App._mainWindow.MainCharm_ctrl._SelectedTiles)
             {
-                if (tile._tile.Background != i) differentBackground = true;
+                if (tile._tile.Background != firstBackground) differentBackground = true;
             }
             if (!differentBackground)
             {
-                DoSelectColor(i);
+                DoSelectColor(firstBackground);
             }
             else
             {
@@ -170,17 +170,17 @@ namespace MetroSidebar.Controls
         {
             // This is compared with == on stored values, so tiles only count as equal when their
             // opacities match exactly.
-            var f = App._mainWindow.MainCharm_ctrl._SelectedTiles[0]._tile.Opacity;
+            var firstOpacity = App._mainWindow.MainCharm_ctrl._SelectedTiles[0]._tile.Opacity;
             bool different = false;
             foreach (TileCtrl tile in App._mainWindow.MainCharm_ctrl._SelectedTiles)
             {
-                if (!(tile._tile.Opacity == f)) different = true;
+                if (!(tile._tile.Opacity == firstOpacity)) different = true;
             }
             if (!different)
             {
                 // Setting the slider raises TileOpacity_slider_ValueChanged when the value
                 // changes, and that writes the value back to every selected tile.
-                this.TileOpacity_slider.Value = System.Math.Abs(100 - f);
+                this.TileOpacity_slider.Value = System.Math.Abs(100 - firstOpacity);
             }
             else
             {
@@ -473,14 +473,14 @@ namespace MetroSidebar.Controls
                 {
                     // Each tile is animated to the shade over half a second, and its stored
                     // Background is set to the shade's Tag.
-                    ColorAnimation metro = new ColorAnimation()
+                    ColorAnimation animation = new ColorAnimation()
                     {
                         Duration = new Duration(TimeSpan.FromSeconds(0.5)),
                         To = (Color?)ColorConverter.ConvertFromString(new BrushConverter().ConvertToInvariantString(((RadioButton)sender).Background))
                     };
                     // This animates the brush currently on Bkg_rect. A tile whose Fill cannot be
                     // animated is skipped by the catch, and its Background is then not updated.
-                    tile.Bkg_rect.Fill.BeginAnimation(SolidColorBrush.ColorProperty, metro);
+                    tile.Bkg_rect.Fill.BeginAnimation(SolidColorBrush.ColorProperty, animation);
                     tile._tile.Background = ((RadioButton)sender).Tag.ToString();
                 }
                 catch

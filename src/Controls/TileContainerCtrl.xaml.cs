@@ -158,13 +158,13 @@ namespace MetroSidebar.Controls
 
             try
             {
-                foreach (RadioButton r in App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children)
+                foreach (RadioButton button in App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children)
                 {
                     try
                     {
-                        if (App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children.IndexOf(r) == index)
+                        if (App._mainWindow.navigator_ctrl.Navigators_stkpnl.Children.IndexOf(button) == index)
                         {
-                            App._mainWindow.navigator_ctrl.RemoveNavigator(r);
+                            App._mainWindow.navigator_ctrl.RemoveNavigator(button);
                             TilesLoader.SaveTilesProperties();
                         }
                     }
@@ -198,14 +198,14 @@ namespace MetroSidebar.Controls
         public void SetNavigatorRadioButton()
         {
             int index = App._mainWindow.Containers_stkpnl.Children.IndexOf(this);
-            RadioButton r = new RadioButton() { Tag = index };
+            RadioButton button = new RadioButton() { Tag = index };
 
             if (_isSelected)
             {
-                r.IsChecked=true;
+                button.IsChecked=true;
             }
 
-            App._mainWindow.navigator_ctrl.AddNavigator(r);
+            App._mainWindow.navigator_ctrl.AddNavigator(button);
         }
 
 

@@ -290,7 +290,7 @@ namespace MetroSidebar.Store
                                       _StoreDownloads_ctrl._parentTilesBrowser.Installed_rect.Visibility = Visibility.Visible;
                                       Remove();
 
-                                      Action clk = new Action(()=>
+                                      Action showTile = new Action(()=>
                                           {
                                               if (App.GetTilesBrowser() == null)
                                               {
@@ -313,7 +313,7 @@ namespace MetroSidebar.Store
                                       App._notificationWindow.Display(
                                           "New tile installed",
                                           _onlineTile.Name,
-                                          clk
+                                          showTile
                                           );
 
 

@@ -627,10 +627,10 @@ namespace MetroSidebar.Store
          {
              string[] Suffix = { "GB", "MB", "KB", "Bytes" };
              long Divisor = (long)Math.Pow(1024, Suffix.Length - 1);
-             foreach (string i in Suffix)
+             foreach (string unit in Suffix)
              {
                  if (bytes > Divisor)
-                     return String.Format("{0:##.#} {1}", decimal.Divide(bytes, Divisor), i);
+                     return String.Format("{0:##.#} {1}", decimal.Divide(bytes, Divisor), unit);
                  Divisor /= 1024;
              }
              return "0 Bytes";

@@ -144,7 +144,7 @@ namespace MetroSidebar.Store
                             TilesContainer_wrppnl.Children.Clear();
                         });
                     }
-                    foreach (var d in source)
+                    foreach (var tile in source)
                     {
                         // Each tile is created on the UI thread because StoreTile is a control;
                         // one Invoke per tile keeps the worker thread doing the parsing.
@@ -155,12 +155,12 @@ namespace MetroSidebar.Store
                             // its own details.
                             var onlineTile = new OnlineTile()
                             {
-                                Name = d.name,
-                                Publisher = d.publisher,
-                                Desc = d.desc,
-                                Preview = d.preview,
-                                Score = UnNullableInt(d.score),
-                                Id = d.id,
+                                Name = tile.name,
+                                Publisher = tile.publisher,
+                                Desc = tile.desc,
+                                Preview = tile.preview,
+                                Score = UnNullableInt(tile.score),
+                                Id = tile.id,
                             };
                             StoreTile storeTile = new StoreTile(onlineTile);
                             storeTile.Main_btn.Click += delegate
